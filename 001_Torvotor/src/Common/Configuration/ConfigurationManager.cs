@@ -68,9 +68,39 @@ namespace Torvotor.Common.Configuration
             return configFile;
         }
 
+        /// <summary>
+        /// Loads the config file, its "configSections" declarations, every section node
+        /// (decrypting the marked ones) and the "appSettings" pairs. Without a file nothing is
+        /// loaded, so no section can be read and the configuration can't be saved.
+        /// </summary>
         private static void LoadConfigurationFile()
         {
+            mSectionHandlersInfo = new ConfigSectionsHandler();
+            string configFile = GetConfigFileName();
+            if (!File.Exists(configFile))
+            {
+                mConfigurationDocument = null;
+                return;
+            }
 
+            mConfigurationDocument = new XmlDocument();
+            mConfigurationDocument.Load(configFile);
+
+            XmlNode sectionsNode = mConfigurationDocument.SelectSingleNode("configuration/configSections");
+            if (sectionsNode != null)
+            {
+                mSectionHandlersInfo.LoadConfiguration(sectionsNode);
+            }
+
+            ParseSectionNodes();
+
+            XmlNode appSettingsNode;
+            if (mSections.TryGetValue("appSettings", out appSettingsNode))
+            {
+                CollectionSectionHandler appSettings = new CollectionSectionHandler();
+                appSettings.LoadConfiguration(appSettingsNode);
+                LoadApplicationSettings(appSettings);
+            }
         }
 
         /// <summary>

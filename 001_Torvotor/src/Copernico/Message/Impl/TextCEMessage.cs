@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 
-using Torvotor.Copernico.Daemon;
 using Torvotor.Copernico.Message;
 
 namespace Torvotor.Copernico.Message.Impl

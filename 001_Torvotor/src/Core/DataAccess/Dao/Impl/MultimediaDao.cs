@@ -96,7 +96,7 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
                     var byteData = new byte[size];
                     while (length < size)
                     {
-                        length += reader.GetBytes(2, 0, byteData, 0, Int32.MaxValue);
+                        length += reader.GetBytes(2, 0, byteData, 0, byteData.Length);
                     }
                     data = new MultimediaData(mimetype, new MemoryStream(byteData), connectionType);
                 }

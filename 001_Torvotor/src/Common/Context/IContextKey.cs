@@ -1,0 +1,9 @@
+namespace Torvotor.Common.Context
+{
+    public interface IContextKey
+    {
+        string RootName { get; }
+
+        KeyElementProperty Root { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Torvotor.Common.Reflection
+{
+    public interface IReflectionManager
+    {
+        object CreateInstance(string typeName);
+
+        object GetProperty(object instance, string name);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torvotor.Copernico.Message
+{
+    public interface ITextCEMessage
+    {
+        string Text { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Torvotor.Core.DataAccess.Model
+{
+    public class GroupAssetType
+    {
+    }
+}
