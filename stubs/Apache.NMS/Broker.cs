@@ -1,6 +1,6 @@
 // Stand-in for the Apache NMS client library (Apache.NMS), which is not served here: a small
 // in-process topic broker. Every connection made in the process shares one broker, so a message
-// sent to a topic reaches each consumer of that topic.
+// sent to a topic reaches each consumer of that topic, at once and on the sender's thread.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ namespace Apache.NMS
     public interface IMessage
     {
         IDictionary<string, object> Properties { get; }
-        TimeSpan NMSTimeToLive { get; set; }
     }
 
     public interface IBytesMessage : IMessage
@@ -25,7 +24,6 @@ namespace Apache.NMS
 
     public interface ITopic : IDestination
     {
-        string TopicName { get; }
     }
 
     public interface IMessageProducer : IDisposable
@@ -38,7 +36,7 @@ namespace Apache.NMS
         event MessageListener Listener;
     }
 
-    public interface ISession : IDisposable
+    public interface ISession
     {
         ITopic GetTopic(string name);
         IMessageProducer CreateProducer(IDestination destination);
@@ -52,11 +50,6 @@ namespace Apache.NMS
         ISession CreateSession();
     }
 
-    public interface IConnectionFactory
-    {
-        IConnection CreateConnection();
-    }
-
     public class NMSException : Exception
     {
         public NMSException(string message) : base(message)
@@ -68,45 +61,25 @@ namespace Apache.NMS
     /// The broker that every connection of the process shares; a connection URI names where a
     /// real broker would be, and only its form is checked.
     /// </summary>
-    public class ConnectionFactory : IConnectionFactory
+    public class ConnectionFactory
     {
         private static readonly Dictionary<string, List<Consumer>> topics = new Dictionary<string, List<Consumer>>();
 
         public ConnectionFactory(string brokerUri)
         {
             Uri uri;
-            if (!Uri.TryCreate(brokerUri, UriKind.Absolute, out uri))
+            if (!Uri.TryCreate(brokerUri, UriKind.Absolute, out uri) || uri.Host.Length == 0 || uri.Port <= 0)
             {
                 throw new NMSException("Invalid broker URI: " + brokerUri);
             }
-            BrokerUri = uri;
         }
-
-        public Uri BrokerUri { get; private set; }
 
         public IConnection CreateConnection()
         {
             return new Connection();
         }
 
-        static void deliver(string topic, IMessage message)
-        {
-            List<Consumer> consumers;
-            lock (topics)
-            {
-                if (!topics.TryGetValue(topic, out consumers))
-                {
-                    return;
-                }
-                consumers = new List<Consumer>(consumers);
-            }
-            foreach (Consumer consumer in consumers)
-            {
-                consumer.Deliver(message);
-            }
-        }
-
-        class Connection : IConnection
+        class Connection : IConnection, ISession
         {
             public void Start()
             {
@@ -114,7 +87,37 @@ namespace Apache.NMS
 
             public ISession CreateSession()
             {
-                return new Session();
+                return this;
+            }
+
+            public ITopic GetTopic(string name)
+            {
+                return new Topic { Name = name };
+            }
+
+            public IMessageProducer CreateProducer(IDestination destination)
+            {
+                return new Producer { Topic = ((Topic)destination).Name };
+            }
+
+            public IMessageConsumer CreateConsumer(IDestination destination)
+            {
+                Consumer consumer = new Consumer { Topic = ((Topic)destination).Name };
+                lock (topics)
+                {
+                    List<Consumer> consumers;
+                    if (!topics.TryGetValue(consumer.Topic, out consumers))
+                    {
+                        topics[consumer.Topic] = consumers = new List<Consumer>();
+                    }
+                    consumers.Add(consumer);
+                }
+                return consumer;
+            }
+
+            public IBytesMessage CreateBytesMessage(byte[] body)
+            {
+                return new Message { Content = body };
             }
 
             public void Dispose()
@@ -124,7 +127,7 @@ namespace Apache.NMS
 
         class Topic : ITopic
         {
-            public string TopicName { get; set; }
+            public string Name;
         }
 
         class Message : IBytesMessage
@@ -132,7 +135,6 @@ namespace Apache.NMS
             readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
             public IDictionary<string, object> Properties { get { return properties; } }
-            public TimeSpan NMSTimeToLive { get; set; }
             public byte[] Content { get; set; }
         }
 
@@ -142,7 +144,19 @@ namespace Apache.NMS
 
             public void Send(IMessage message)
             {
-                deliver(Topic, message);
+                List<Consumer> consumers;
+                lock (topics)
+                {
+                    if (!topics.TryGetValue(Topic, out consumers))
+                    {
+                        return;
+                    }
+                    consumers = new List<Consumer>(consumers);
+                }
+                foreach (Consumer consumer in consumers)
+                {
+                    consumer.Deliver(message);
+                }
             }
 
             public void Dispose()
@@ -171,43 +185,6 @@ namespace Apache.NMS
                 {
                     topics[Topic].Remove(this);
                 }
-            }
-        }
-
-        class Session : ISession
-        {
-            public ITopic GetTopic(string name)
-            {
-                return new Topic { TopicName = name };
-            }
-
-            public IMessageProducer CreateProducer(IDestination destination)
-            {
-                return new Producer { Topic = ((ITopic)destination).TopicName };
-            }
-
-            public IMessageConsumer CreateConsumer(IDestination destination)
-            {
-                Consumer consumer = new Consumer { Topic = ((ITopic)destination).TopicName };
-                lock (topics)
-                {
-                    List<Consumer> consumers;
-                    if (!topics.TryGetValue(consumer.Topic, out consumers))
-                    {
-                        topics[consumer.Topic] = consumers = new List<Consumer>();
-                    }
-                    consumers.Add(consumer);
-                }
-                return consumer;
-            }
-
-            public IBytesMessage CreateBytesMessage(byte[] body)
-            {
-                return new Message { Content = body };
-            }
-
-            public void Dispose()
-            {
             }
         }
     }

@@ -90,7 +90,7 @@ namespace Torvotor.Tests.Library
         public void ModelUpdateDaoMovesInstallationAndAssetKeys()
         {
             execute("INSERT INTO INSTALLATION_ASSET VALUES (-5, -7); INSERT INTO BULK_ASSET VALUES (1, -5);" +
-                    "INSERT INTO ROUTE_ORDERS VALUES (1, -3)");
+                    "INSERT INTO ROUTE_ORDERS (UNIQUE_ID, WORK_ORDER_ID) VALUES (1, -3)");
             using (IDbTransaction transaction = connection.BeginTransaction())
             {
                 ModelUpdateDao.Instance.UpdateInstallationForeignKeys(-5, 5, transaction);

@@ -1,0 +1,10 @@
+namespace Torvotor.Core.DataAccess.Model
+{
+    public enum EntityType
+    {
+        Customer,
+        Site,
+        Installation,
+        WorkOrder
+    }
+}

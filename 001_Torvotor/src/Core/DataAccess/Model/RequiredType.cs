@@ -1,0 +1,8 @@
+namespace Torvotor.Core.DataAccess.Model
+{
+    public enum RequiredType
+    {
+        No,
+        Yes
+    }
+}

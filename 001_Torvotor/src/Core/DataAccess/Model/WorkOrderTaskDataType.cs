@@ -1,0 +1,14 @@
+namespace Torvotor.Core.DataAccess.Model
+{
+    public enum WorkOrderTaskDataType
+    {
+        String,
+        Integer,
+        Boolean,
+        Date,
+        Time,
+        Datetime,
+        Barcode,
+        DataCollection
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+
+namespace Torvotor.Core.DataAccess.Parameter
+{
+    /// <summary>
+    /// The values of a query's @ placeholders, each added under its name without the @.
+    /// </summary>
+    public class SQLParameters
+    {
+        private readonly List<Tuple<string, object, DbType>> parameters = new List<Tuple<string, object, DbType>>();
+
+        public void Add(string name, object value)
+        {
+            Add(name, value, SQLType.String);
+        }
+
+        /// <summary>
+        /// Throws ArgumentException for an empty name or a value that is not of the type.
+        /// </summary>
+        public void Add(string name, object value, SQLType type)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                throw new ArgumentException("A SQL parameter needs a name");
+            }
+            string text = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (type == SQLType.Int && text != null)
+            {
+                long number;
+                if (!long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+                {
+                    throw new ArgumentException(String.Format("The SQL parameter {0} is not an integer: {1}", name, value));
+                }
+                parameters.Add(Tuple.Create("@" + name, (object)number, DbType.Int64));
+            }
+            else
+            {
+                parameters.Add(Tuple.Create("@" + name, (object)text, DbType.String));
+            }
+        }
+
+        internal void AddTo(IDbCommand command)
+        {
+            foreach (Tuple<string, object, DbType> parameter in parameters)
+            {
+                SQLCommandHelper.InsertParameter(command, parameter.Item1, parameter.Item2, parameter.Item3);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Torvotor.Core.DataAccess.Parameter
+{
+    public enum SQLType
+    {
+        String,
+        Int
+    }
+}

@@ -1,0 +1,9 @@
+namespace Torvotor.Core.Facade.Dto
+{
+    public enum SynchronizeResponseCode
+    {
+        CompletedSuccessfully,
+        UnableAuthenticateUser,
+        CommunicationError
+    }
+}

@@ -1,0 +1,9 @@
+namespace Torvotor.Core.Facade.Impl
+{
+    public enum SendLogFileResponseCode
+    {
+        CompletedSuccessfully,
+        FileNotFound,
+        Error
+    }
+}

@@ -1,0 +1,69 @@
+#region Using
+
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Torvotor.Core.DataAccess;
+using Torvotor.Core.DataAccess.Dao.Impl;
+using Torvotor.Core.DataAccess.Model;
+using Torvotor.Core.DataAccess.Parameter;
+using Torvotor.Core.Runtime;
+using Torvotor.Core.Service.Dto.Worker;
+
+#endregion
+
+namespace Torvotor.Core.Service.Impl
+{
+    public class WorkerService
+    {
+        private static readonly WorkerService instance = new WorkerService();
+
+        private WorkerService()
+        {
+        }
+
+        public static WorkerService Instance
+        {
+            get { return instance; }
+        }
+
+        public List<Worker> GetWorkers()
+        {
+            using (IDbConnection connection = DataBaseConnection.Open())
+            {
+                return WorkerDao.Instance.GetWorkers(null, new SQLParameters(), connection);
+            }
+        }
+
+        /// <summary>
+        /// Stores the worker's profile, password and block; throws DataBaseException for a
+        /// worker not stored.
+        /// </summary>
+        public void UpdateWorker(Worker worker)
+        {
+            using (IDbConnection connection = DataBaseConnection.Open())
+            {
+                if (WorkerDao.Instance.Update(worker, connection) == 0)
+                {
+                    throw new DataBaseException("WorkerService :: Unknown worker " + worker.BizId);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sends the worker's new photo to the server. The stream is read whole and left open.
+        /// </summary>
+        public void UpdateWorkerPhoto(Stream photo, Worker worker)
+        {
+            MemoryStream bytes = new MemoryStream();
+            photo.Position = 0;
+            photo.CopyTo(bytes);
+            ServerChannel.Send("worker.photo", new { WorkerBizId = worker.BizId, Photo = bytes.ToArray() });
+        }
+
+        public void SendWorkerLocation(WorkerLocationDto location)
+        {
+            ServerChannel.Send("worker.location", location);
+        }
+    }
+}
