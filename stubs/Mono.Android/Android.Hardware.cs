@@ -1,0 +1,190 @@
+// Stand-in for Xamarin.Android's device hardware namespaces (Android.Locations, Android.Hardware,
+// Android.Nfc, Android.Media): a location, sensor readings and NFC tags that the user gives through DeviceHost.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Locations
+{
+	public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
+
+	public class Location : Java.Lang.Object, IParcelable
+	{
+		public Location(string provider) { Provider = provider; }
+		public string Provider { get; set; }
+		public double Latitude { get; set; }
+		public double Longitude { get; set; }
+		public double Altitude { get; set; }
+		public float Speed { get; set; }
+		public float Bearing { get; set; }
+		public float Accuracy { get; set; }
+		public long Time { get; set; }
+	}
+
+	public interface ILocationListener : IJavaObject
+	{
+		void OnLocationChanged(Location location);
+		void OnProviderDisabled(string provider);
+		void OnProviderEnabled(string provider);
+		void OnStatusChanged(string provider, [GeneratedEnum] Availability status, Bundle extras);
+	}
+
+	public class LocationManager : Java.Lang.Object
+	{
+		public const string GpsProvider = "gps";
+		public const string NetworkProvider = "network";
+		internal static readonly LocationManager Instance = new LocationManager();
+		readonly List<(string provider, ILocationListener listener)> listeners = new List<(string, ILocationListener)>();
+		Location last;
+
+		public bool IsProviderEnabled(string provider) => true;
+		public Location GetLastKnownLocation(string provider) => last;
+		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
+		{
+			lock (listeners) listeners.Add((provider, listener));
+		}
+		public void RemoveUpdates(ILocationListener listener) { lock (listeners) listeners.RemoveAll(l => l.listener == listener); }
+
+		// The fix the user sets reaches every listener, once per provider it listens on.
+		internal void Deliver(double latitude, double longitude)
+		{
+			List<(string provider, ILocationListener listener)> targets;
+			lock (listeners) targets = listeners.ToList();
+			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			last = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude, Accuracy = 10, Time = now };
+			foreach (var t in targets)
+			{
+				var fix = new Location(t.provider) { Latitude = latitude, Longitude = longitude, Accuracy = 10, Time = now };
+				DeviceHost.Post(() => t.listener.OnLocationChanged(fix));
+			}
+		}
+	}
+
+	public class Address : Java.Lang.Object
+	{
+		public double Latitude { get; set; }
+		public double Longitude { get; set; }
+	}
+
+	// No network geocoding service on the device: no address is found.
+	public class Geocoder : Java.Lang.Object
+	{
+		public Geocoder(Context context) { }
+		public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.FromResult<IList<Address>>(new List<Address>());
+	}
+}
+
+namespace Android.Hardware
+{
+	public enum SensorType { Accelerometer = 1, Gyroscope = 4 }
+	public enum SensorDelay { Fastest = 0, Game = 1, Ui = 2, Normal = 3 }
+	public enum SensorStatus { Unreliable = 0, AccuracyLow = 1, AccuracyMedium = 2, AccuracyHigh = 3 }
+
+	public class Sensor : Java.Lang.Object
+	{
+		internal Sensor(SensorType type) { Type = type; }
+		public SensorType Type { get; }
+	}
+
+	public class SensorEvent : Java.Lang.Object
+	{
+		internal SensorEvent(Sensor sensor, float[] values) { Sensor = sensor; Values = values; Timestamp = System.Diagnostics.Stopwatch.GetTimestamp() * (1_000_000_000L / System.Diagnostics.Stopwatch.Frequency); }
+		public Sensor Sensor { get; }
+		public IList<float> Values { get; }
+		public long Timestamp { get; }
+	}
+
+	public interface ISensorEventListener : IJavaObject
+	{
+		void OnAccuracyChanged(Sensor sensor, [GeneratedEnum] SensorStatus accuracy);
+		void OnSensorChanged(SensorEvent e);
+	}
+
+	// The device has an accelerometer only; its readings are what the user gives.
+	public class SensorManager : Java.Lang.Object
+	{
+		internal static readonly SensorManager Instance = new SensorManager();
+		readonly Sensor accelerometer = new Sensor(SensorType.Accelerometer);
+		readonly List<(ISensorEventListener listener, Sensor sensor)> listeners = new List<(ISensorEventListener, Sensor)>();
+
+		public Sensor GetDefaultSensor(SensorType type) => type == SensorType.Accelerometer ? accelerometer : null;
+		public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay rateUs)
+		{
+			if (sensor == null) return false;
+			lock (listeners) listeners.Add((listener, sensor));
+			return true;
+		}
+		public void UnregisterListener(ISensorEventListener listener) { lock (listeners) listeners.RemoveAll(l => l.listener == listener); }
+		public void UnregisterListener(ISensorEventListener listener, Sensor sensor) { lock (listeners) listeners.RemoveAll(l => l.listener == listener && l.sensor == sensor); }
+
+		internal void Deliver(float[] values)
+		{
+			List<ISensorEventListener> targets;
+			lock (listeners) targets = listeners.Select(l => l.listener).ToList();
+			var e = new SensorEvent(accelerometer, values);
+			foreach (var l in targets) DeviceHost.Post(() => l.OnSensorChanged(e));
+		}
+	}
+}
+
+namespace Android.Nfc
+{
+	public sealed class Tag : Java.Lang.Object, IParcelable
+	{
+		readonly byte[] id;
+		internal Tag(byte[] id) { this.id = id; }
+		public byte[] GetId() => id;
+		public override string ToString() => "TAG: Tech [android.nfc.tech.NfcA] id " + Convert.ToHexString(id);
+	}
+
+	// The device's reader: a tag the user types reaches the activity that enabled foreground dispatch.
+	public sealed class NfcAdapter : Java.Lang.Object
+	{
+		public const string ActionTagDiscovered = "android.nfc.action.TAG_DISCOVERED";
+		public const string ExtraTag = "android.nfc.extra.TAG";
+		public const string ExtraId = "android.nfc.extra.ID";
+		static readonly NfcAdapter adapter = new NfcAdapter();
+		internal static (Activity activity, Intent intent)? Dispatch;
+
+		public static NfcAdapter GetDefaultAdapter(Context context) => adapter;
+		public bool IsEnabled => true;
+		public void EnableForegroundDispatch(Activity activity, PendingIntent intent, Android.Content.IntentFilter[] filters, string[][] techLists)
+			=> Dispatch = (activity, intent.Intent);
+		public void DisableForegroundDispatch(Activity activity) { if (Dispatch?.activity == activity) Dispatch = null; }
+	}
+}
+
+namespace Android.Media
+{
+	public enum RingtoneType { Ringtone = 1 }
+
+	public class Ringtone : Java.Lang.Object
+	{
+		bool playing;
+		public void Play() { if (!playing) DeviceHost.Print("device: the ringtone plays"); playing = true; }
+		public void Stop() { if (playing) DeviceHost.Print("device: the ringtone stops"); playing = false; }
+	}
+
+	public class RingtoneManager : Java.Lang.Object
+	{
+		public static Android.Net.Uri GetDefaultUri(RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/ringtone");
+		public static Ringtone GetRingtone(Context context, Android.Net.Uri uri) => new Ringtone();
+	}
+
+	// No video decoder on the device: no thumbnail, as Android answers for a file it cannot read.
+	public static class ThumbnailUtils
+	{
+		public static Android.Graphics.Bitmap CreateVideoThumbnail(string filePath, Android.Provider.ThumbnailKind kind) => null;
+	}
+
+	// No EXIF block is kept: attributes read as absent and saving does nothing.
+	public class ExifInterface : Java.Lang.Object
+	{
+		public ExifInterface(string filename) { }
+	}
+}
