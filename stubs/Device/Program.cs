@@ -32,7 +32,10 @@ static class Device
 		["scan"] = (a, rest) => { if (!DeviceHost.Scan(rest)) Say("the barcode scanner is not open"); },
 		["camera"] = (a, rest) => { if (!DeviceHost.TakePicture()) Say("the camera is not open"); },
 		["sensor"] = (a, rest) => DeviceHost.SenseMotion(a.Select(x => (float)Num(x)).ToArray()),
+		["server"] = (a, rest) => server.Command(a),
 	};
+
+	static TorvotorServer.Server server;
 
 	static volatile bool quit;
 
@@ -41,6 +44,12 @@ static class Device
 		var app = FindApp();
 		if (app == null) { Console.Error.WriteLine("device: no app (an assembly with [Activity] classes) beside the device"); return 1; }
 		DeviceHost.Start(app, AppContext.BaseDirectory);
+		// The back-end stand-in runs beside the app, over its folder (TORVOTOR_SERVER, else stubs/TorvotorServer).
+		var serverFolder = Environment.GetEnvironmentVariable("TORVOTOR_SERVER");
+		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); serverFolder == null && dir != null; dir = dir.Parent)
+			if (File.Exists(Path.Combine(dir.FullName, "stubs", "TorvotorServer", "data.json"))) serverFolder = Path.Combine(dir.FullName, "stubs", "TorvotorServer");
+		server = new TorvotorServer.Server(serverFolder);
+		server.Start();
 		var name = args.FirstOrDefault(a => !a.Contains('='));
 		var activity = name == null ? DeviceHost.MainActivity : DeviceHost.FindActivity(name);
 		if (activity == null) { Console.Error.WriteLine($"device: no activity {name ?? "with MainLauncher = true"}"); return 1; }
@@ -113,6 +122,7 @@ static class Device
 		var activity = DeviceHost.CurrentActivity;
 		if (activity == null) yield break;
 		yield return activity.Window.DecorView;
+		if (DeviceHost.ActionBarNavigation != null) yield return DeviceHost.ActionBarNavigation;
 		var menu = DeviceHost.OptionsMenu;
 		for (int i = 0; menu != null && i < menu.Size(); i++)
 			if (menu.GetItem(i).IsVisible && menu.GetItem(i).ActionView != null) yield return menu.GetItem(i).ActionView;
@@ -198,6 +208,7 @@ static class Device
 			}
 			else
 			{
+				if (DeviceHost.ActionBarNavigation != null) Print(s, DeviceHost.ActionBarNavigation, 0, "action bar: ");
 				Print(s, activity.Window.DecorView, 0, null);
 				var menu = DeviceHost.OptionsMenu;
 				for (int i = 0; menu != null && i < menu.Size(); i++)

@@ -75,6 +75,8 @@ namespace Android.App
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
 	}
 
+	public enum ActionBarNavigationMode { Standard = 0, List = 1, Tabs = 2 }
+
 	public class ActionBar : Java.Lang.Object
 	{
 		internal ActionBar(string title) { Title = title; }
@@ -84,6 +86,16 @@ namespace Android.App
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
 		public void SetDisplayUseLogoEnabled(bool useLogo) { }
 		public void SetDisplayShowHomeEnabled(bool showHome) { }
+
+		// List navigation: a spinner in the bar (android:list for the user) hands each choice to the listener.
+		public ActionBarNavigationMode NavigationMode { get; set; }
+		internal Spinner Navigation { get; private set; }
+		public void SetListNavigationCallbacks(ISpinnerAdapter adapter, IOnNavigationListener callback)
+		{
+			Navigation = new Spinner(Application.Context, null) { Id = Android.Resource.Id.List, Adapter = adapter };
+			Navigation.ItemSelected += (s, e) => callback.OnNavigationItemSelected(e.Position, e.Id);
+		}
+		public void SetSelectedNavigationItem(int position) => Navigation?.SetSelection(position);
 
 		public interface IOnNavigationListener : IJavaObject
 		{
@@ -121,6 +133,7 @@ namespace Android.App
 		protected virtual void OnStart() { }
 		protected virtual void OnRestart() { }
 		protected virtual void OnResume() { }
+		protected virtual void OnPostResume() { }
 		protected virtual void OnPause() { }
 		protected virtual void OnStop() { }
 		protected virtual void OnDestroy() { }
@@ -129,6 +142,7 @@ namespace Android.App
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 		public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) => OnOptionsItemSelected(item);
+		public virtual bool OnCreatePanelMenu(int featureId, IMenu menu) => OnCreateOptionsMenu(menu);
 		public virtual bool OnTouchEvent(MotionEvent e) => false;
 		public virtual void OnBackPressed() => Finish();
 
@@ -182,7 +196,7 @@ namespace Android.App
 		{
 			menuMade = true;
 			var menu = new Menu();
-			OptionsMenu = OnCreateOptionsMenu(menu) ? menu : null;
+			OptionsMenu = OnCreatePanelMenu(0, menu) ? menu : null;
 		}
 
 		internal void PerformCreate() { state = State.Created; OnCreate(null); }
@@ -193,6 +207,7 @@ namespace Android.App
 			if (state == State.Stopped) { OnRestart(); OnStart(); }
 			OnResume();
 			state = State.Resumed;
+			OnPostResume();
 			fragments?.Each(f => f.OnResume());
 			if (!menuMade) MakeMenu();
 		}
@@ -334,11 +349,19 @@ namespace Android.App
 			string title, message;
 			View view;
 			bool cancelable = true;
+			AlertDialog dialog;
 
 			public Builder(Context context) { this.context = context; }
 			public Builder SetTitle(int titleId) { title = context.GetString(titleId); return this; }
 			public Builder SetMessage(string message) { this.message = message; return this; }
 			public Builder SetView(View view) { this.view = view; return this; }
+			// A list of the items: a tap on a row answers its index and dismisses the dialog.
+			public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
+			{
+				var list = new ListView(context) { Adapter = new ArrayAdapter(context, Android.Resource.Layout.SimpleListItem1, items) };
+				list.ItemClick += (s, e) => { handler?.Invoke(dialog, new DialogClickEventArgs(e.Position)); dialog.Dismiss(); };
+				return SetView(list);
+			}
 			public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
 			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(context.GetString(textId), handler);
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons.Add((-1, text, handler)); return this; }
@@ -346,7 +369,7 @@ namespace Android.App
 
 			public AlertDialog Create()
 			{
-				var dialog = new AlertDialog(context);
+				dialog = new AlertDialog(context);
 				dialog.Build(title, message, view, buttons);
 				dialog.SetCancelable(cancelable);
 				return dialog;
@@ -371,6 +394,24 @@ namespace Android.App
 		public interface IOnDateSetListener : IJavaObject
 		{
 			void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
+		}
+	}
+
+	// Shows its time; OK hands it to the listener.
+	public class TimePickerDialog : AlertDialog
+	{
+		public TimePickerDialog(Context context, IOnTimeSetListener listener, int hourOfDay, int minute, bool is24HourView) : base(context)
+		{
+			var picker = new TimePicker(context, null) { Hour = hourOfDay, Minute = minute };
+			Build(null, null, picker, new (int, string, EventHandler<DialogClickEventArgs>)[]
+			{
+				(-1, "OK", (s, e) => listener?.OnTimeSet(picker, picker.Hour, picker.Minute)), (-2, "Cancel", null)
+			});
+		}
+
+		public interface IOnTimeSetListener : IJavaObject
+		{
+			void OnTimeSet(TimePicker view, int hourOfDay, int minute);
 		}
 	}
 }

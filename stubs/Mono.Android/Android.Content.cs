@@ -110,6 +110,7 @@ namespace Android.Content
 		public Intent PutExtra(string name, byte[] value) => Put(name, value);
 		public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 		public string GetStringExtra(string name) => extras?.GetString(name);
+		public long GetLongExtra(string name, long defaultValue) => extras?.Get(name) is Java.Lang.Boxed { Value: long v } ? v : defaultValue;
 
 		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }

@@ -24,6 +24,13 @@ namespace Android.Locations
 		public float Bearing { get; set; }
 		public float Accuracy { get; set; }
 		public long Time { get; set; }
+		// Great-circle distance in metres on a sphere of the earth's mean radius.
+		public static void DistanceBetween(double startLatitude, double startLongitude, double endLatitude, double endLongitude, float[] results)
+		{
+			double rad = Math.PI / 180, dLat = (endLatitude - startLatitude) * rad, dLon = (endLongitude - startLongitude) * rad;
+			double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(startLatitude * rad) * Math.Cos(endLatitude * rad) * Math.Pow(Math.Sin(dLon / 2), 2);
+			results[0] = (float)(2 * 6371009 * Math.Asin(Math.Sqrt(a)));
+		}
 	}
 
 	public interface ILocationListener : IJavaObject

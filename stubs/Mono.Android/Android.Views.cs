@@ -270,6 +270,7 @@ namespace Android.Views
 		View ActionView { get; }
 		Java.Lang.ICharSequence TitleFormatted { get; }
 		bool IsVisible { get; }
+		IMenuItem SetVisible(bool visible);
 	}
 
 	public interface IMenu : IJavaObject
@@ -295,6 +296,7 @@ namespace Android.Views
 		public View ActionView { get; set; }
 		public Java.Lang.ICharSequence TitleFormatted { get; set; }
 		public bool IsVisible { get; set; } = true;
+		public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
 	}
 
 	public class MenuInflater : Java.Lang.Object

@@ -90,6 +90,13 @@ namespace Android.Widget
 		internal void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
 	}
 
+	public class TimePicker : FrameLayout
+	{
+		public TimePicker(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public int Hour { get; internal set; }
+		public int Minute { get; internal set; }
+	}
+
 	public class TextView : View
 	{
 		string text = "";
@@ -365,8 +372,10 @@ namespace Android.Widget
 		internal abstract IAdapter Items { get; }
 		internal virtual IEnumerable<int> Shown(int count) => Enumerable.Range(0, count);
 
+		// A new adapter brings its own rows: none of the old adapter's are reused (Android clears its recycler).
 		internal void Watch(IAdapter adapter)
 		{
+			if (adapter != watched) { foreach (var r in rows) r.Parent = null; rows.Clear(); rowTypes.Clear(); }
 			watched?.UnregisterDataSetObserver(observer);
 			(watched = adapter)?.RegisterDataSetObserver(observer);
 			Changed();

@@ -37,6 +37,7 @@ namespace Android.Runtime
 		internal static IReadOnlyList<Activity> Activities { get { lock (Stack) return Stack.ToList(); } }
 		public static Dialog CurrentDialog => Dialogs.LastOrDefault(d => d.Owner == null || d.Owner == CurrentActivity);
 		public static Android.Views.IMenu OptionsMenu => CurrentActivity?.OptionsMenu;
+		public static Android.Widget.Spinner ActionBarNavigation => CurrentActivity?.ActionBar.Navigation;
 
 		// Resource.Id names: the app's, or the framework's as "android:list" (or just "list" when the app has none such).
 		public static int IdOf(string name)

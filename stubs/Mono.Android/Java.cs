@@ -121,6 +121,8 @@ namespace Java.IO
 
 		public string Path => path;
 		public string AbsolutePath => System.IO.Path.GetFullPath(path);
+		public string Name => System.IO.Path.GetFileName(path.TrimEnd('/'));
+		public long LastModified() => System.IO.File.Exists(path) ? new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
 		public bool Exists() => System.IO.File.Exists(path) || Directory.Exists(path);
 		public bool Mkdir()
 		{

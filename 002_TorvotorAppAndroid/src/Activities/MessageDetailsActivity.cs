@@ -1,7 +1,6 @@
 using Android.App;
 using Android.OS;
 using Android.Content.PM;
-using Android.Webkit;
 using Android.Widget;
 
 namespace Torvotor.App.Android.Activities

@@ -6,8 +6,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Preferences;
 using Android.Widget;
-using Torvotor.App.Android.Dto;
-using Torvotor.BAL.Entities;
 using Android.Content.Res;
 
 namespace Torvotor.App.Android.Activities

@@ -8,21 +8,10 @@ using Android.Views;
 using Android.Views.InputMethods;
 
 using Torvotor.Common;
-using Torvotor.Common.Utility;
-using Torvotor.Common.ObjectMapping;
 using Torvotor.Core.Service;
 using Torvotor.Core.Service.Impl;
-using Torvotor.Core.Transaction.Service.Impl;
-using Torvotor.Core.Model.Mobile;
-using Torvotor.Core.Model;
 using Torvotor.Core.DataAccess.Model;
 using Torvotor.Core.DataAccess;
-using Torvotor.Core.Message;
-using Torvotor.Core.Message.Services;
-using Torvotor.Core.Common.Messaging.Body;
-using Torvotor.Core.Common.DataTransfer.Resolve;
-using Torvotor.Core.Common.DataTransfer.Cache;
-using Torvotor.Core.Common.Constants;
 using Torvotor.App.Android.Helpers;
 using Torvotor.App.Android.Controls;
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System;
 using Torvotor.Core.DataAccess;
 using Torvotor.Core.DataAccess.Model;
-using Torvotor.Core.I18N;
 
 namespace Torvotor.App.Android.Adapters
 {

@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Torvotor.Core.DataAccess.Model;
-using Android.Webkit;
 using Java.IO;
 using Android.Net;
 using Android.Widget;

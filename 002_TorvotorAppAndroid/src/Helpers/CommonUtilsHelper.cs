@@ -1,13 +1,10 @@
 using Torvotor.Common.Logging;
 using Torvotor.Core.Session;
-using Torvotor.Core.DataAccess.Repository;
 using Torvotor.App.Android.Activities.Login;
 using Torvotor.Core.DataAccess.Model;
-using Torvotor.Core.SecurityFramework;
 using Android.Content;
 using Android.Widget;
 using Java.Lang;
-using Torvotor.Common.Permission;
 
 namespace Torvotor.App.Android.Helpers
 {

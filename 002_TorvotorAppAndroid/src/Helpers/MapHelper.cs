@@ -179,6 +179,20 @@ namespace Torvotor.App.Android.Helpers
             return backingBitmap;
         }
 
+        /// <summary>
+        /// The straight route from origin to the point, driven at 50 km/h.
+        /// </summary>
+        public static Task<RouteInfo> GetRouteInfo(LatLng origin, double latitude, double longitude)
+        {
+            var results = new float[1];
+            Location.DistanceBetween(origin.Latitude, origin.Longitude, latitude, longitude, results);
+            return Task.FromResult(new RouteInfo
+            {
+                RouteTimeSpan = TimeSpan.FromSeconds(results[0] / (50 / 3.6)),
+                RouteSegments = new List<LatLng> { origin, new LatLng(latitude, longitude) }
+            });
+        }
+
         public static async Task<MapRouteInfo> getMapRouteInfo(double lat1, double lng1, string destinationAddress)
         {
             MapRouteInfo mapInfo = new MapRouteInfo();

@@ -7,8 +7,6 @@ using Android.Runtime;
 using Android.Views.InputMethods;
 using Torvotor.Common.Logging;
 using Torvotor.Core.Service.Impl;
-using Torvotor.App.Android.Fragments.Main;
-using TorvotorApp;
 using Android.Content;
 using Android.Preferences;
 

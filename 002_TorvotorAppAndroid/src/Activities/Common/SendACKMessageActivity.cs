@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Torvotor.App.Android.Business;
 using Torvotor.Core.Service.Impl;
 using System;
 using System.Linq;

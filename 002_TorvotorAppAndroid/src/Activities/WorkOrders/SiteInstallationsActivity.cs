@@ -11,7 +11,6 @@ using Torvotor.App.Android.Adapters;
 using Torvotor.App.Android.Helpers;
 using Torvotor.Core.DataAccess.Model;
 using Torvotor.Core.Service.Impl;
-using TorvotorApp.Android.Activities.NotificationsActivity;
 using AlertDialog = Android.App.AlertDialog;
 
 namespace Torvotor.App.Android.Activities.WorkOrders {
@@ -112,8 +111,8 @@ namespace Torvotor.App.Android.Activities.WorkOrders {
         }
 
         private void doStartOperation(object sender, EventArgs e) {
-            Spinner spinnerWorkOrderType = startOperationDialog.FindViewById<Spinner>(Resource.Id.spSelectOperationType);
-            Spinner spinnerWorkOrderTypeReason = startOperationDialog.FindViewById<Spinner>(Resource.Id.spSelectTypeReason);
+            Spinner spinnerWorkOrderType = startOperationDialog.FindViewById<Spinner>(Resource.Id.spinner_type);
+            Spinner spinnerWorkOrderTypeReason = startOperationDialog.FindViewById<Spinner>(Resource.Id.spinner_execution_reason);
 
             var workOrderType = ((OperationTypeAdapter) spinnerWorkOrderType.Adapter).GetWorkOrderType(
                 spinnerWorkOrderType.SelectedItemPosition);

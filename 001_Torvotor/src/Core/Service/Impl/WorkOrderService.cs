@@ -80,6 +80,18 @@ namespace Torvotor.Core.Service.Impl
         }
 
         /// <summary>
+        /// The asset types whose consumed amounts the worker gives when finishing an order of this
+        /// type (those of the operation with the type's UniqueId).
+        /// </summary>
+        public List<AssetType> GetAssetTypes(WorkOrderType workOrderType)
+        {
+            using (IDbConnection connection = DataBaseConnection.Open())
+            {
+                return WorkOrderDao.Instance.GetAssetTypes(workOrderType.UniqueId, connection);
+            }
+        }
+
+        /// <summary>
         /// Tells the server that the worker has seen and accepted the orders.
         /// </summary>
         public void SendWorkerAck(long workerId, List<string> bizIds)

@@ -7,7 +7,6 @@ using Android.Locations;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Torvotor.App.Android.Activities.JobHistory;
 using Torvotor.App.Android.Adapters;
 using Torvotor.App.Android.Controls;
 using Torvotor.App.Android.Helpers;

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Nfc;
-using Android.Nfc.Tech;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;

@@ -13,7 +13,6 @@ using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 
 using Torvotor.App.Android.Activities.WorkOrders;
-using Torvotor.App.Android.Activities.Sites;
 using Torvotor.App.Android.Adapters;
 using Torvotor.App.Android.Helpers;
 using Torvotor.App.Android.Model;

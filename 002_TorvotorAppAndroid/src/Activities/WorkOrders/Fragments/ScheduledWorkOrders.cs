@@ -276,7 +276,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
                 // The travel estimate is passed only when one has been computed for this order.
                 if (workOrderGroupAdapter.Displacements.ContainsKey(workOrder.BizId))
                 {
-                    intent.PutExtra("DISPLACMENT_TIME", workOrderGroupAdapter.Displacements[workOrder.BizId]);
+                    intent.PutExtra("DISPLACMENT_TIME", workOrderGroupAdapter.Displacements[workOrder.BizId].ToString());
                 }
                 // ClearTop makes an existing StartWorkOrderActivity in the task be reused rather
                 // than stacked.

@@ -5,7 +5,6 @@ using Android.Widget;
 using System.Collections.Generic;
 using Torvotor.App.Android.Adapters;
 using Android.Content;
-using Torvotor.Core.Enumerations;
 
 namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 {

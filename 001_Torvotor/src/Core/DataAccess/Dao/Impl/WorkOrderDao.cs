@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data;
 using Torvotor.Core.DataAccess.Model;
 using Torvotor.Core.DataAccess.Parameter;
+using Torvotor.Core.Service.ModelUpdater.Dto;
 
 #endregion
 
@@ -104,6 +105,53 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
                 }
             }
             return taskData;
+        }
+
+        /// <summary>
+        /// The asset types the operation affects, directly or through their group, each with its
+        /// group (a type without one is its own group) and dynamic properties.
+        /// </summary>
+        public List<AssetType> GetAssetTypes(long operationId, IDbConnection connection)
+        {
+            Dictionary<long, AssetType> types = new Dictionary<long, AssetType>();
+            Dictionary<long, GroupAssetType> groups = new Dictionary<long, GroupAssetType>();
+            using (IDbCommand sqlCommand = connection.CreateCommand())
+            {
+                sqlCommand.CommandText = @"SELECT DISTINCT AT.UNIQUE_ID, AT.BIZ_ID, AT.CAPTION, GAT.UNIQUE_ID, GAT.CAPTION, DP.NAME, DP.VALUE
+                    FROM OPERATION_ASSET_AFFECTED OAA
+                    INNER JOIN ASSET_TYPE AT ON OAA.ASSET_TYPE_ID = AT.UNIQUE_ID OR OAA.GROUP_ASSET_TYPE_ID = AT.GROUP_ASSET_TYPE_ID
+                    LEFT JOIN GROUP_ASSET_TYPE GAT ON GAT.UNIQUE_ID = AT.GROUP_ASSET_TYPE_ID
+                    LEFT JOIN DYNAMIC_PROPERTY DP ON DP.EUID_HASH = AT.EUID_HASH
+                    WHERE OAA.OPERATION_ID = @OPERATION_ID ORDER BY COALESCE(GAT.CAPTION, AT.CAPTION), AT.CAPTION";
+                SQLCommandHelper.InsertParameter(sqlCommand, "@OPERATION_ID", operationId, DbType.Int64);
+                using (IDataReader reader = SQLCommandHelper.ExecuteQuery(sqlCommand))
+                {
+                    while (reader.Read())
+                    {
+                        AssetType type;
+                        if (!types.TryGetValue(reader.GetInt64(0), out type))
+                        {
+                            type = types[reader.GetInt64(0)] = new AssetType
+                            {
+                                UniqueId = reader.GetInt64(0),
+                                BizId = SQLCommandHelper.StringValue(reader, 1),
+                                Caption = SQLCommandHelper.StringValue(reader, 2)
+                            };
+                            long groupId = reader.IsDBNull(3) ? -type.UniqueId : reader.GetInt64(3);
+                            if (!groups.ContainsKey(groupId))
+                            {
+                                groups[groupId] = new GroupAssetType { UniqueId = groupId, Caption = reader.IsDBNull(3) ? type.Caption : SQLCommandHelper.StringValue(reader, 4) };
+                            }
+                            type.GroupAssetType = groups[groupId];
+                        }
+                        if (!reader.IsDBNull(5))
+                        {
+                            type.DynamicProperties[reader.GetString(5)] = new DynamicData { Name = reader.GetString(5), Value = SQLCommandHelper.StringValue(reader, 6) };
+                        }
+                    }
+                }
+            }
+            return new List<AssetType>(types.Values);
         }
 
         public int UpdateStatus(string bizId, string status, IDbConnection connection)

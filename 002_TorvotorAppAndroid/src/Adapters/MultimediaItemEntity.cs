@@ -1,0 +1,91 @@
+using System;
+using System.Threading.Tasks;
+using Java.IO;
+using Torvotor.App.Android.Helpers;
+using Torvotor.Common.Logging;
+using Torvotor.Core.DataAccess.Model;
+
+namespace Torvotor.App.Android.Adapters
+{
+    /// <summary>
+    /// A media file of a work order, site, customer or installation: the server's record (null for
+    /// files found only on the device) and where the file lies, or will lie, in the media folder.
+    /// </summary>
+    public class MultimediaItemEntity
+    {
+        public enum LocalMultimediaEntityStatus
+        {
+            Online,
+            Downloading,
+            Offline
+        }
+
+        private bool downloading;
+
+        public MultimediaItemEntity(EntityMedia entity, object parentEntity)
+        {
+            Entity = entity;
+            if (entity != null)
+            {
+                EntityType = entity.IsImage() ? MultimediaType.Image : entity.IsVideo() ? MultimediaType.Video : MultimediaType.Document;
+                string subFolder = EntityType == MultimediaType.Image ? "/Pictures" : EntityType == MultimediaType.Video ? "/Videos" : "/Documents";
+                File = new File(ApplicationFileSystemHelper.GetEntitySubFolder(parentEntity, subFolder), entity.Name);
+            }
+        }
+
+        public EntityMedia Entity { get; private set; }
+
+        public File File { get; set; }
+
+        public MultimediaType EntityType { get; set; }
+
+        public bool IsFileExists
+        {
+            get { return File != null && File.Exists(); }
+        }
+
+        /// <summary>
+        /// Offline once the file is on the device; only Downloading is kept when set.
+        /// </summary>
+        public LocalMultimediaEntityStatus EntityStatus
+        {
+            get { return downloading ? LocalMultimediaEntityStatus.Downloading : IsFileExists ? LocalMultimediaEntityStatus.Offline : LocalMultimediaEntityStatus.Online; }
+            set { downloading = value == LocalMultimediaEntityStatus.Downloading; }
+        }
+
+        public string FileName
+        {
+            get { return Entity != null ? Entity.Name : File.Name; }
+        }
+
+        /// <summary>
+        /// The file's date on the device; today for a file not downloaded yet.
+        /// </summary>
+        public DateTime CreationDate
+        {
+            get { return IsFileExists ? DateTimeOffset.FromUnixTimeMilliseconds(File.LastModified()).LocalDateTime : DateTime.Today; }
+        }
+
+        /// <summary>
+        /// Copies the file from the place the server's Url names (a file URI or path) into the
+        /// media folder. A failure is logged and leaves the item online.
+        /// </summary>
+        public async Task DownloadMedia()
+        {
+            try
+            {
+                Uri uri;
+                string source = Uri.TryCreate(Entity.Url, UriKind.Absolute, out uri) && uri.IsFile ? uri.LocalPath : Entity.Url;
+                await Task.Run(() => System.IO.File.Copy(source, File.Path, true));
+            }
+            catch (Exception e)
+            {
+                ApplicationLogging.LogError("MultimediaItemEntity :: DownloadMedia " + FileName, e);
+            }
+            finally
+            {
+                downloading = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,161 @@
+// Stand-in for the Torvotor back-end server, a server that commands other machines and is not
+// rebuilt. It keeps its rows in data.json in its folder (a user can edit them), answers a device's
+// sync request with those rows as model updates, prints and keeps in received/ what devices send,
+// and on command pushes a work order or a call to a worker's device. It talks over the same
+// in-process broker as the app.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using Torvotor.Copernico;
+using Torvotor.Copernico.Message;
+using Torvotor.Copernico.Message.Impl;
+using Torvotor.Core.Facade.Dto;
+using Torvotor.Core.Service.ModelUpdater.Dto;
+
+namespace TorvotorServer
+{
+    public class Server
+    {
+        class Data
+        {
+            public string Tenant { get; set; }
+            public List<ModelUpdate> Rows { get; set; }
+        }
+
+        class SyncRequest
+        {
+            public string Login { get; set; }
+            public string Password { get; set; }
+            public string ReplyTo { get; set; }
+        }
+
+        readonly string folder;
+        readonly List<IDisposable> subscriptions = new List<IDisposable>();
+        int received;
+
+        public Server(string folder)
+        {
+            this.folder = folder;
+        }
+
+        /// <summary>
+        /// Read anew at each use, so edits to data.json count at once.
+        /// </summary>
+        Data data
+        {
+            get { return JsonSerializer.Deserialize<Data>(File.ReadAllText(Path.Combine(folder, "data.json"))); }
+        }
+
+        string userTopic(string workerId)
+        {
+            return string.Format("torvotor.mobile.user.{0}.{1}", data.Tenant, workerId);
+        }
+
+        public void Start()
+        {
+            string topic = "torvotor.server." + data.Tenant;
+            subscriptions.Add(MessageManager.Instance.Subscribe(topic, onMessage));
+            Console.WriteLine("server: listening on " + topic);
+        }
+
+        public void Stop()
+        {
+            subscriptions.ForEach(subscription => subscription.Dispose());
+            subscriptions.Clear();
+        }
+
+        /// <summary>
+        /// "assign &lt;work order BizId&gt;": sends the order and its route rows to the workers the
+        /// routes name. "call &lt;caller worker id&gt; &lt;called worker id&gt;": a call request from
+        /// one worker to another; what reaches the caller afterwards (a hang-up) is printed.
+        /// </summary>
+        public void Command(string[] args)
+        {
+            Data current = data;
+            if (args.Length == 2 && args[0] == "assign")
+            {
+                ModelUpdate order = current.Rows.FirstOrDefault(row => row.Table == "WORK_ORDER" && value(row, "BIZ_ID") == args[1]);
+                if (order == null)
+                {
+                    Console.WriteLine("server: no work order " + args[1]);
+                    return;
+                }
+                List<ModelUpdate> routes = current.Rows.Where(row => row.Table == "ROUTE_ORDERS" && value(row, "WORK_ORDER_ID") == value(order, "UNIQUE_ID")).ToList();
+                foreach (string workerId in routes.Select(route => value(route, "ASSIGNED_WORKER_ID")).Distinct())
+                {
+                    publish(userTopic(workerId), "workorder", new List<ModelUpdate> { order }.Concat(routes).ToList(), null);
+                    Console.WriteLine("server: work order {0} sent to worker {1}", args[1], workerId);
+                }
+            }
+            else if (args.Length == 3 && args[0] == "call")
+            {
+                ModelUpdate caller = current.Rows.FirstOrDefault(row => row.Table == "WORKER" && value(row, "UNIQUE_ID") == args[1]);
+                if (caller == null)
+                {
+                    Console.WriteLine("server: no worker " + args[1]);
+                    return;
+                }
+                string sessionId = new Random().Next(1000000).ToString("D6");
+                subscriptions.Add(MessageManager.Instance.Subscribe(userTopic(args[1]), message =>
+                    Console.WriteLine("server: worker {0} got {1}: '{2}'", args[1], message.Properties["CopernicoTopic"], ((TextCEMessage)message).Text)));
+                publish(userTopic(args[2]), "conference", new { SessionId = sessionId, WorkerId = long.Parse(args[1]),
+                    WorkerName = value(caller, "NAME") + " " + value(caller, "SURE_NAME") }, null);
+                Console.WriteLine("server: call {0} from worker {1} to worker {2}", sessionId, args[1], args[2]);
+            }
+            else
+            {
+                Console.WriteLine("server: commands: assign <work order BizId>, call <caller worker id> <called worker id>");
+            }
+        }
+
+        void onMessage(BaseCEMessage message)
+        {
+            string topic = message.Properties["CopernicoTopic"];
+            string text = ((TextCEMessage)message).Text;
+            Directory.CreateDirectory(Path.Combine(folder, "received"));
+            File.WriteAllText(Path.Combine(folder, "received", string.Format("{0:yyyyMMdd-HHmmss}-{1}-{2}.json", DateTime.Now, ++received, topic)), text);
+            Console.WriteLine("server: received {0}: {1}", topic, text.Length > 200 ? text.Substring(0, 200) + "..." : text);
+            if (topic == "sync")
+            {
+                synchronize(JsonSerializer.Deserialize<SyncRequest>(text));
+            }
+        }
+
+        void synchronize(SyncRequest request)
+        {
+            List<ModelUpdate> rows = data.Rows;
+            // Media lie in this folder; the device reads them from their full path.
+            foreach (ModelUpdate media in rows.Where(row => row.Table == "ENTITY_MEDIA" && !Path.IsPathRooted(value(row, "URL"))))
+            {
+                media.Values["URL"] = Path.Combine(Path.GetFullPath(folder), value(media, "URL"));
+            }
+            bool known = rows.Any(row => row.Table == "WORKER" && string.Equals(value(row, "LOGIN"), request.Login, StringComparison.OrdinalIgnoreCase)
+                && value(row, "PASSWORD") == request.Password);
+            SynchronizeResponseCode code = known ? SynchronizeResponseCode.CompletedSuccessfully : SynchronizeResponseCode.UnableAuthenticateUser;
+            publish(request.ReplyTo, "sync", known ? rows : new List<ModelUpdate>(), code.ToString());
+            Console.WriteLine("server: sync for {0}: {1}, {2} rows", request.Login, code, known ? rows.Count : 0);
+        }
+
+        static void publish(string topic, string copernicoTopic, object content, string syncCode)
+        {
+            JsonCEMessage message = new JsonCEMessage();
+            message.SetContent(content);
+            message.Properties["CopernicoTopic"] = copernicoTopic;
+            message.Properties["CopernicoMessageType"] = "JSON";
+            if (syncCode != null)
+            {
+                message.Properties["SynchronizeResponseCode"] = syncCode;
+            }
+            MessageManager.Instance.Publish(message, topic);
+        }
+
+        static string value(ModelUpdate row, string column)
+        {
+            string result;
+            row.Values.TryGetValue(column, out result);
+            return result;
+        }
+    }
+}

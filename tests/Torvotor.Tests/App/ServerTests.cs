@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Torvotor.App.Android;
+using Torvotor.App.Android.Helpers;
+using Torvotor.Core.DataAccess;
+using Torvotor.Core.Facade.Dto;
+using Torvotor.Core.Runtime;
+using Torvotor.Core.Service.Impl;
+using Torvotor.Core.Session;
+using Xunit;
+
+namespace Torvotor.Tests.App
+{
+    /// <summary>
+    /// The app's synchronization, acknowledgment and pushes against the server stand-in, over its
+    /// own data file, on a new device database.
+    /// </summary>
+    [Collection("Core database")]
+    public class ServerTests : IDisposable
+    {
+        readonly string previousPath = DataBaseConnection.Path;
+        readonly string folder = Path.Combine(Path.GetTempPath(), "torvotor-server-" + Guid.NewGuid());
+        readonly TorvotorServer.Server server;
+
+        public ServerTests()
+        {
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "data.json"), Path.Combine(folder, "data.json"));
+            DataBaseConnection.Path = Path.Combine(folder, "torvotor.db");
+            TorvotorProperties.TenantId = "acme";
+            server = new TorvotorServer.Server(folder);
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            LoginHelper.Instance.UserLogout();
+            server.Stop();
+            DataBaseConnection.Path = previousPath;
+        }
+
+        SynchronizeResponseCode synchronize(string login, string password)
+        {
+            return TorvotorApp.Synchronize(login, PasswordHashHelper.CreateHash(login, password)).Result;
+        }
+
+        [Fact]
+        public void SyncLoadsTheServerRowsForAKnownWorkerOnly()
+        {
+            Assert.Equal(SynchronizeResponseCode.UnableAuthenticateUser, synchronize("jan", "wrong"));
+            Assert.Empty(WorkerService.Instance.GetWorkers());
+
+            Assert.Equal(SynchronizeResponseCode.CompletedSuccessfully, synchronize("JAN", "secret"));
+            Assert.Equal(new[] { "W1", "W2" }, WorkerService.Instance.GetWorkers().Select(w => w.BizId).OrderBy(b => b));
+            Assert.Equal("Central pumping station", WorkOrderService.Instance.GetWorkOrderByBizId("WO1").TargetSite.Description);
+        }
+
+        [Fact]
+        public void PushedWorkOrderIsAppliedAndItsAcknowledgmentKept()
+        {
+            synchronize("jan", "secret");
+            LoginHelper.Instance.UserLogin("jan", PasswordHashHelper.CreateHash("jan", "secret"));
+            List<string> changed = null;
+            LoginHelper.Instance.Runtime.WorkOrderAckService.OnWorkOrderChanged += bizIds => changed = bizIds;
+            string data = File.ReadAllText(Path.Combine(folder, "data.json")).Replace("Replace boiler valve", "Replace boiler pump");
+            File.WriteAllText(Path.Combine(folder, "data.json"), data);
+
+            server.Command(new[] { "assign", "WO3" });
+            Assert.Equal(new[] { "WO3" }, changed);
+            Assert.Equal("Replace boiler pump", WorkOrderService.Instance.GetWorkOrderByBizId("WO3").Description);
+
+            WorkOrderService.Instance.SendWorkerAck(1, changed);
+            string ack = Directory.GetFiles(Path.Combine(folder, "received"), "*workorder.ack.json").Single();
+            Assert.Equal("{\"WorkerId\":1,\"WorkOrders\":[\"WO3\"]}", File.ReadAllText(ack));
+        }
+    }
+}
