@@ -18,7 +18,6 @@ namespace Android.Support.V4.App
 	public class Fragment : Java.Lang.Object
 	{
 		public Fragment() { }
-		protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public FragmentActivity Activity { get; internal set; }
 		public View View { get; internal set; }
@@ -195,7 +194,6 @@ namespace Android.Support.V4.Widget
 {
 	public class SwipeRefreshLayout : ViewGroup
 	{
-		public SwipeRefreshLayout(Context context) : base(context) { }
 		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public event EventHandler Refresh;

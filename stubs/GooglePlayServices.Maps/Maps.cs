@@ -1,6 +1,5 @@
 // Stand-in for Google Play services Maps: a map that keeps its markers, ground overlays and camera, and
 // lists them as the lines of its view, so the screen shows what the map would.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Android.Content;
@@ -23,13 +22,11 @@ namespace Android.Gms.Maps
 
 		internal GoogleMap(MapView view) { this.view = view; Show(); }
 
-		public Marker AddMarker(MarkerOptions options) { var m = new Marker(this, options); markers.Add(m); Show(); return m; }
-		public GroundOverlay AddGroundOverlay(GroundOverlayOptions options) { var o = new GroundOverlay(this, options); overlays.Add(o); Show(); return o; }
+		public Marker AddMarker(MarkerOptions options) { var m = new Marker(options); markers.Add(m); Show(); return m; }
+		public GroundOverlay AddGroundOverlay(GroundOverlayOptions options) { var o = new GroundOverlay(options); overlays.Add(o); Show(); return o; }
 		public void AnimateCamera(CameraUpdate update) { target = update.Target; zoom = update.Zoom; Show(); }
 		public void Clear() { markers.Clear(); overlays.Clear(); Show(); }
 		public void SetInfoWindowAdapter(IInfoWindowAdapter adapter) { infoWindowAdapter = adapter; Show(); }
-
-		internal void Remove(Java.Lang.Object item) { if (markers.Remove(item as Marker) | overlays.Remove(item as GroundOverlay)) Show(); }
 
 		// The camera, then each overlay and marker; a titled marker shows its info window.
 		void Show()
@@ -122,12 +119,10 @@ namespace Android.Gms.Maps.Model
 
 	public sealed class Marker : Java.Lang.Object
 	{
-		readonly GoogleMap map;
-		internal Marker(GoogleMap map, MarkerOptions o) { this.map = map; Position = o.position; Title = o.title; Snippet = o.snippet; }
+		internal Marker(MarkerOptions o) { Position = o.position; Title = o.title; Snippet = o.snippet; }
 		public LatLng Position { get; }
 		public string Title { get; }
 		public string Snippet { get; }
-		public void Remove() => map.Remove(this);
 	}
 
 	public sealed class GroundOverlayOptions : Java.Lang.Object
@@ -140,11 +135,9 @@ namespace Android.Gms.Maps.Model
 
 	public sealed class GroundOverlay : Java.Lang.Object
 	{
-		readonly GoogleMap map;
-		internal GroundOverlay(GoogleMap map, GroundOverlayOptions o) { this.map = map; Position = o.position; Width = o.width; Height = o.height; }
+		internal GroundOverlay(GroundOverlayOptions o) { Position = o.position; Width = o.width; Height = o.height; }
 		public LatLng Position { get; }
 		public float Width { get; }
 		public float Height { get; }
-		public void Remove() => map.Remove(this);
 	}
 }

@@ -14,10 +14,10 @@ using Android.Widget;
 
 namespace Android.App
 {
-	public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
-	public enum StartCommandResult { Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
-	[Flags] public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
-	[Flags] public enum PendingIntentFlags { UpdateCurrent = 0x8000000, CancelCurrent = 0x10000000, OneShot = 0x40000000 }
+	public enum Result { Canceled = 0, Ok = -1 }
+	public enum StartCommandResult { Sticky = 1 }
+	[Flags] public enum StartCommandFlags { }
+	[Flags] public enum PendingIntentFlags { }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ActivityAttribute : Attribute
@@ -34,10 +34,7 @@ namespace Android.App
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ApplicationAttribute : Attribute
-	{
-		public string Label { get; set; }
-	}
+	public sealed class ApplicationAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ServiceAttribute : Attribute
@@ -48,7 +45,6 @@ namespace Android.App
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class IntentFilterAttribute : Attribute
 	{
-		public IntentFilterAttribute(string[] actions) { Actions = actions; }
 		public string[] Actions { get; }
 	}
 
@@ -75,7 +71,7 @@ namespace Android.App
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
 	}
 
-	public enum ActionBarNavigationMode { Standard = 0, List = 1, Tabs = 2 }
+	public enum ActionBarNavigationMode { List = 1 }
 
 	public class ActionBar : Java.Lang.Object
 	{
@@ -252,7 +248,6 @@ namespace Android.App
 	public class Fragment : Java.Lang.Object
 	{
 		public Fragment() { }
-		protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 		public Activity Activity { get; internal set; }
 		public int Id { get; internal set; }
 		public View View { get; internal set; }
@@ -419,8 +414,5 @@ namespace Android.App
 namespace Android.Content
 {
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class BroadcastReceiverAttribute : Attribute
-	{
-		public bool Enabled { get; set; }
-	}
+	public sealed class BroadcastReceiverAttribute : Attribute { }
 }

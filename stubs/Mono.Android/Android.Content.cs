@@ -138,11 +138,7 @@ namespace Android.Content
 		public abstract void OnReceive(Context context, Intent intent);
 	}
 
-	public interface IDialogInterface : IJavaObject
-	{
-		void Cancel();
-		void Dismiss();
-	}
+	public interface IDialogInterface : IJavaObject { }
 
 	public class DialogClickEventArgs : EventArgs
 	{
@@ -162,7 +158,6 @@ namespace Android.Content
 		ISharedPreferencesEditor PutString(string key, string value);
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		void Apply();
-		bool Commit();
 	}
 
 	// Android's own format: <device data>/shared_prefs/<name>.xml, a <map> of typed entries.
@@ -233,9 +228,9 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+	public enum ScreenOrientation { Portrait = 1 }
 	public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
-	[Flags] public enum ConfigChanges { Orientation = 0x80, KeyboardHidden = 0x20, ScreenSize = 0x400 }
+	[Flags] public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 }
 
 namespace Android.Content.Res

@@ -11,7 +11,7 @@ using Android.Runtime;
 
 namespace Android.Locations
 {
-	public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
+	public enum Availability { }
 
 	public class Location : Java.Lang.Object, IParcelable
 	{
@@ -89,8 +89,8 @@ namespace Android.Locations
 namespace Android.Hardware
 {
 	public enum SensorType { Accelerometer = 1, Gyroscope = 4 }
-	public enum SensorDelay { Fastest = 0, Game = 1, Ui = 2, Normal = 3 }
-	public enum SensorStatus { Unreliable = 0, AccuracyLow = 1, AccuracyMedium = 2, AccuracyHigh = 3 }
+	public enum SensorDelay { Normal = 3 }
+	public enum SensorStatus { }
 
 	public class Sensor : Java.Lang.Object
 	{

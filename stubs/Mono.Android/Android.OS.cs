@@ -64,10 +64,7 @@ namespace Android.OS
 
 namespace Android.Util
 {
-	public interface IAttributeSet : IJavaObject
-	{
-		string GetAttributeValue(string namespaceURI, string name);
-	}
+	public interface IAttributeSet : IJavaObject { }
 
 	public class DisplayMetrics : Java.Lang.Object
 	{
@@ -101,7 +98,7 @@ namespace Android.Net
 
 namespace Android.Provider
 {
-	public enum ThumbnailKind { MiniKind = 1, FullScreenKind = 2, MicroKind = 3 }
+	public enum ThumbnailKind { MiniKind = 1 }
 
 	public static class MediaStore
 	{

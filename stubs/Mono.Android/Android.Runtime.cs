@@ -20,7 +20,7 @@ namespace Android.Runtime
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property | AttributeTargets.Field)]
 	public sealed class GeneratedEnumAttribute : Attribute { }
 
-	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1 }
 
 	public interface IJavaObject : IDisposable
 	{

@@ -20,7 +20,7 @@ namespace Android.Views
 	public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 	public enum WindowFeatures { NoTitle = 1, ActionBar = 8 }
 	[Flags] public enum WindowManagerFlags { KeepScreenOn = 0x80, ShowWhenLocked = 0x80000, TurnScreenOn = 0x200000, DismissKeyguard = 0x400000 }
-	[Flags] public enum SoftInput { StateHidden = 2, AdjustResize = 0x10, AdjustPan = 0x20 }
+	[Flags] public enum SoftInput { StateHidden = 2, AdjustPan = 0x20 }
 
 	public interface IViewParent : IJavaObject { }
 
@@ -324,8 +324,8 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-	public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
-	[Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+	public enum ImeAction { Go = 2, Next = 5 }
+	[Flags] public enum HideSoftInputFlags { }
 
 	public class InputMethodManager : Java.Lang.Object
 	{

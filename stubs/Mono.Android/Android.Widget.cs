@@ -42,7 +42,7 @@ namespace Android.Database
 namespace Android.Widget
 {
 	public enum ToastLength { Short = 0, Long = 1 }
-	public enum ScrollState { Idle = 0, TouchScroll = 1, Fling = 2 }
+	public enum ScrollState { Idle = 0 }
 
 	public class Toast : Java.Lang.Object
 	{
@@ -57,7 +57,6 @@ namespace Android.Widget
 	{
 		public FrameLayout(Context context) : base(context) { }
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 	}
 
 	public class LinearLayout : ViewGroup
@@ -140,10 +139,7 @@ namespace Android.Widget
 
 		public class EditorActionEventArgs : EventArgs
 		{
-			public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-			public bool Handled { get; set; }
 			public ImeAction ActionId { get; }
-			public KeyEvent Event { get; }
 		}
 	}
 
@@ -185,11 +181,6 @@ namespace Android.Widget
 			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
 			public bool IsChecked { get; }
 		}
-	}
-
-	public class CheckBox : CompoundButton
-	{
-		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class RadioButton : CompoundButton
@@ -327,7 +318,6 @@ namespace Android.Widget
 		View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
 		View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
 		void RegisterDataSetObserver(DataSetObserver observer);
-		void UnregisterDataSetObserver(DataSetObserver observer);
 	}
 
 	public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
@@ -344,7 +334,6 @@ namespace Android.Widget
 		public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 		public void RegisterDataSetObserver(DataSetObserver observer) { lock (observers) observers.Add(observer); }
-		public void UnregisterDataSetObserver(DataSetObserver observer) { lock (observers) observers.Remove(observer); }
 		public virtual void NotifyDataSetChanged()
 		{
 			List<DataSetObserver> all;

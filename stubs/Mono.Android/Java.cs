@@ -11,10 +11,7 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-	public interface ICharSequence : IJavaObject
-	{
-		int Length();
-	}
+	public interface ICharSequence : IJavaObject { }
 
 	public class Object : IJavaObject
 	{
@@ -70,7 +67,6 @@ namespace Java.Lang
 	{
 		readonly string value;
 		public String(string value) { this.value = value ?? ""; }
-		public int Length() => value.Length;
 		public override string ToString() => value;
 	}
 
@@ -96,7 +92,6 @@ namespace Java.Lang
 	}
 	public class IllegalArgumentException : RuntimeException
 	{
-		public IllegalArgumentException() { }
 		public IllegalArgumentException(string message) : base(message) { }
 	}
 
@@ -161,7 +156,6 @@ namespace Java.Util
 	{
 		readonly CultureInfo culture;
 		Locale(CultureInfo culture) { this.culture = culture; }
-		internal CultureInfo Culture => culture;
 		public static Locale Default => new Locale(CultureInfo.CurrentCulture);
 		public static Locale[] GetAvailableLocales() =>
 			CultureInfo.GetCultures(CultureTypes.AllCultures).Where(c => c.Name != "").Select(c => new Locale(c)).ToArray();
