@@ -42,12 +42,6 @@ namespace Android.App
 		public bool Enabled { get; set; }
 	}
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class IntentFilterAttribute : Attribute
-	{
-		public string[] Actions { get; }
-	}
-
 	public class Application : Context
 	{
 		public Application() { }
@@ -411,8 +405,3 @@ namespace Android.App
 	}
 }
 
-namespace Android.Content
-{
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class BroadcastReceiverAttribute : Attribute { }
-}

@@ -240,10 +240,6 @@ namespace Android.Runtime
 		{
 			List<BroadcastReceiver> targets;
 			lock (Receivers) targets = Receivers.Where(r => r.filter.Matches(intent)).Select(r => r.receiver).ToList();
-			foreach (var t in App?.GetTypes() ?? Type.EmptyTypes)
-				if (t.IsSubclassOf(typeof(BroadcastReceiver)) && t.IsDefined(typeof(BroadcastReceiverAttribute))
-					&& t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)))
-					targets.Add((BroadcastReceiver)Activator.CreateInstance(t));
 			foreach (var r in targets) Post(() => r.OnReceive(Application.Context, intent));
 		}
 
