@@ -31,8 +31,8 @@ CREATE TABLE OPERATION (
     ASSET_AFFECTED_MANDATORY INTEGER
 );
 
--- The asset types an operation affects; a work-order type's materials are those of the operation
--- with its UNIQUE_ID.
+-- The asset types an operation affects; a work-order type's materials are those of the operations
+-- whose OPERATION_TYPE is the type's UNIQUE_ID.
 CREATE TABLE OPERATION_ASSET_AFFECTED (
     UNIQUE_ID INTEGER PRIMARY KEY,
     BIZ_ID TEXT,

@@ -93,6 +93,9 @@ namespace Torvotor.App.Android
 
             DataBaseConnection.Path = Path.Combine(Path.GetDirectoryName(FilesDir.AbsolutePath), "torvotor.db");
             ApplicationLogging.LogFolder = ApplicationFileSystemHelper.ApplicationLogFolder.AbsolutePath;
+            // The level chosen in Settings, which keeps it under logging.level.
+            ApplicationLogging.SetLogLevel(global::Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(this)
+                .GetString("logging.level", ApplicationLogging.GetLogLevel()));
             TorvotorProperties.TenantId = SharedPreferences.CompanyId;
             ApplicationLogging.LogInfo("TorvotorApp :: Started for {0}", TorvotorProperties.TenantId);
 

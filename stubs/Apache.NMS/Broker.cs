@@ -1,6 +1,6 @@
 // Stand-in for the Apache NMS client library (Apache.NMS), which is not served here: a small
-// in-process topic broker. Every connection made in the process shares one broker, so a message
-// sent to a topic reaches each consumer of that topic, at once and on the sender's thread.
+// in-process topic broker, one per address (host:port): a message sent to a topic reaches each
+// consumer of that topic at the same address, at once and on the sender's thread.
 using System;
 using System.Collections.Generic;
 
@@ -58,12 +58,13 @@ namespace Apache.NMS
     }
 
     /// <summary>
-    /// The broker that every connection of the process shares; a connection URI names where a
-    /// real broker would be, and only its form is checked.
+    /// Connects to the broker at the URI's host and port; a client reaches only what listens at
+    /// the address it connected to.
     /// </summary>
     public class ConnectionFactory
     {
         private static readonly Dictionary<string, List<Consumer>> topics = new Dictionary<string, List<Consumer>>();
+        private readonly string address;
 
         public ConnectionFactory(string brokerUri)
         {
@@ -72,15 +73,18 @@ namespace Apache.NMS
             {
                 throw new NMSException("Invalid broker URI: " + brokerUri);
             }
+            address = uri.Authority;
         }
 
         public IConnection CreateConnection()
         {
-            return new Connection();
+            return new Connection { Address = address };
         }
 
         class Connection : IConnection, ISession
         {
+            public string Address;
+
             public void Start()
             {
             }
@@ -92,7 +96,7 @@ namespace Apache.NMS
 
             public ITopic GetTopic(string name)
             {
-                return new Topic { Name = name };
+                return new Topic { Name = Address + "/" + name };
             }
 
             public IMessageProducer CreateProducer(IDestination destination)

@@ -30,6 +30,7 @@ namespace Android.Preferences
 		public string Key { get; internal set; }
 		public string Summary { get => summary; set { summary = value; Changed?.Invoke(); } }
 		public IOnPreferenceChangeListener OnPreferenceChangeListener { get; set; }
+		public IOnPreferenceClickListener OnPreferenceClickListener { get; set; }
 		public event EventHandler<PreferenceClickEventArgs> PreferenceClick;
 
 		internal SharedPreferences Store => (SharedPreferences)PreferenceManager.GetDefaultSharedPreferences(Context);
@@ -41,6 +42,7 @@ namespace Android.Preferences
 			var e = new PreferenceClickEventArgs(true, this);
 			PreferenceClick?.Invoke(this, e);
 			if (PreferenceClick == null || !e.Handled) OnClick();
+			OnPreferenceClickListener?.OnPreferenceClick(this);
 		}
 		internal virtual void OnClick() { }
 

@@ -1,8 +1,8 @@
 // Stand-in for the Torvotor back-end server, a server that commands other machines and is not
 // rebuilt. It keeps its rows in data.json in its folder (a user can edit them), answers a device's
 // sync request with those rows as model updates, prints and keeps in received/ what devices send,
-// and on command pushes a work order or a call to a worker's device. It talks over the same
-// in-process broker as the app.
+// and on command pushes a work order or a call to a worker's device. It listens on the in-process
+// broker at its own address (Address and NmsPort in data.json), never through the phone's settings.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,8 @@ namespace TorvotorServer
         class Data
         {
             public string Tenant { get; set; }
+            public string Address { get; set; } = "127.0.0.1";
+            public int NmsPort { get; set; } = 61616;
             public List<ModelUpdate> Rows { get; set; }
         }
 
@@ -32,12 +34,14 @@ namespace TorvotorServer
         }
 
         readonly string folder;
+        readonly MessageManager messages;
         readonly List<IDisposable> subscriptions = new List<IDisposable>();
         int received;
 
         public Server(string folder)
         {
             this.folder = folder;
+            messages = new MessageManager(data.Address + ":" + data.NmsPort);
         }
 
         /// <summary>
@@ -56,8 +60,8 @@ namespace TorvotorServer
         public void Start()
         {
             string topic = "torvotor.server." + data.Tenant;
-            subscriptions.Add(MessageManager.Instance.Subscribe(topic, onMessage));
-            Console.WriteLine("server: listening on " + topic);
+            subscriptions.Add(messages.Subscribe(topic, onMessage));
+            Console.WriteLine("server: listening on {0} at {1}:{2}", topic, data.Address, data.NmsPort);
         }
 
         public void Stop()
@@ -98,7 +102,7 @@ namespace TorvotorServer
                     return;
                 }
                 string sessionId = new Random().Next(1000000).ToString("D6");
-                subscriptions.Add(MessageManager.Instance.Subscribe(userTopic(args[1]), message =>
+                subscriptions.Add(messages.Subscribe(userTopic(args[1]), message =>
                     Console.WriteLine("server: worker {0} got {1}: '{2}'", args[1], message.Properties["CopernicoTopic"], ((TextCEMessage)message).Text)));
                 publish(userTopic(args[2]), "conference", new { SessionId = sessionId, WorkerId = long.Parse(args[1]),
                     WorkerName = value(caller, "NAME") + " " + value(caller, "SURE_NAME") }, null);
@@ -138,7 +142,7 @@ namespace TorvotorServer
             Console.WriteLine("server: sync for {0}: {1}, {2} rows", request.Login, code, known ? rows.Count : 0);
         }
 
-        static void publish(string topic, string copernicoTopic, object content, string syncCode)
+        void publish(string topic, string copernicoTopic, object content, string syncCode)
         {
             JsonCEMessage message = new JsonCEMessage();
             message.SetContent(content);
@@ -148,7 +152,7 @@ namespace TorvotorServer
             {
                 message.Properties["SynchronizeResponseCode"] = syncCode;
             }
-            MessageManager.Instance.Publish(message, topic);
+            messages.Publish(message, topic);
         }
 
         static string value(ModelUpdate row, string column)

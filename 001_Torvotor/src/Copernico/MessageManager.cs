@@ -11,7 +11,8 @@ namespace Torvotor.Copernico
 {
     /// <summary>
     /// Publishes Copernico messages on NMS topics and hands a topic's messages to its subscribers.
-    /// The broker is the one the settings server.address and nms.port name, read at each call.
+    /// The instance's broker is the one the settings server.address and nms.port name, read at
+    /// each call.
     /// </summary>
     public class MessageManager
     {
@@ -20,12 +21,22 @@ namespace Torvotor.Copernico
         private static readonly MessageManager instance = new MessageManager();
 
         private readonly object sync = new object();
+        private readonly string brokerAddress;
         private string brokerUri;
         private IConnection connection;
         private ISession session;
 
         private MessageManager()
         {
+        }
+
+        /// <summary>
+        /// A manager of its own on the broker at the address (host:port), for a program that is
+        /// not the app and has no settings.
+        /// </summary>
+        public MessageManager(string brokerAddress)
+        {
+            this.brokerAddress = brokerAddress;
         }
 
         public static MessageManager Instance
@@ -89,8 +100,8 @@ namespace Torvotor.Copernico
 
         private ISession getSession()
         {
-            string uri = String.Format("tcp://{0}:{1}", AppSettingsService.Instance.GetSafeSetting("server.address", ""),
-                AppSettingsService.Instance.GetSafeSetting("nms.port", ""));
+            string uri = brokerAddress != null ? "tcp://" + brokerAddress : String.Format("tcp://{0}:{1}",
+                AppSettingsService.Instance.GetSafeSetting("server.address", ""), AppSettingsService.Instance.GetSafeSetting("nms.port", ""));
             lock (sync)
             {
                 if (uri != brokerUri)

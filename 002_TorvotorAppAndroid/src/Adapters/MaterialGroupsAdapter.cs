@@ -65,11 +65,6 @@ namespace Torvotor.App.Android.Adapters
         {
             get { return items[position]; }
         }
-
-        public List<MaterialGroupData> Items
-        {
-            get { return items; }
-        }
     }
 
     /// <summary>

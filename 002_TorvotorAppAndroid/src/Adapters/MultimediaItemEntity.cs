@@ -28,7 +28,7 @@ namespace Torvotor.App.Android.Adapters
             if (entity != null)
             {
                 EntityType = entity.IsImage() ? MultimediaType.Image : entity.IsVideo() ? MultimediaType.Video : MultimediaType.Document;
-                string subFolder = EntityType == MultimediaType.Image ? "/Pictures" : EntityType == MultimediaType.Video ? "/Videos" : "/Documents";
+                string subFolder = EntityType == MultimediaType.Image ? Constants.PictureSubFolder : EntityType == MultimediaType.Video ? Constants.VideoSubFolder : Constants.DocumentSubFolder;
                 File = new File(ApplicationFileSystemHelper.GetEntitySubFolder(parentEntity, subFolder), entity.Name);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Torvotor.Tests.App
@@ -66,7 +67,9 @@ namespace Torvotor.Tests.App
             string scheduled = after(screens, "geo");
             Assert.Contains("MainMenuActivity \"Scheduled work orders\"", scheduled);
             Assert.Contains("#siteTextView \"Central pumping station\"", scheduled);
-            Assert.Contains("#distanceTextView \"230m\"", after(screens, "item list 1"));
+            string flexible = after(screens, "item list 1");
+            Assert.Contains("#distanceTextView \"230m\"", flexible);
+            Assert.Single(flexible.Split("#ExpectedDurationTextView").Skip(1));
             Assert.Contains("#siteTextView \"North office\"", after(screens, "item list 2"));
         }
 
@@ -88,6 +91,7 @@ namespace Torvotor.Tests.App
             string finished = screens.Substring(screens.IndexOf("> camera", StringComparison.Ordinal));
             Assert.Contains("server: received workorder.finished: {\"OrderKey\":\"WO3\"", finished);
             Assert.Contains("\"DataInput\":{\"TD1\":7", finished);
+            Assert.Contains("#materialGroupCaption \"Seals\"", screens);
             Assert.DoesNotContain("North office", finished.Substring(finished.IndexOf("MainMenuActivity", StringComparison.Ordinal)));
         }
 
@@ -103,11 +107,35 @@ namespace Torvotor.Tests.App
         }
 
         [Fact]
+        public void ServerAddressAndLogLevelSetInSettingsStay()
+        {
+            run(login + "menu menu_settings\ntype securityCodeEditText 1234\ndialog Accept\nitem android:List 0\ntype android:Edit 10.9.8.7\ndialog OK\n" +
+                "item android:List 3\ndialog DEBUG\n");
+            string settings = run("type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\nmenu menu_settings\ntype securityCodeEditText 1234\ndialog Accept\n");
+            Assert.Contains("TextView \"10.9.8.7\"", after(settings, "dialog Accept"));
+            Assert.Contains("TextView \"DEBUG\"", after(settings, "dialog Accept"));
+        }
+
+        [Fact]
+        public void ExpiredSessionEndsAtLoginAndANewLoginWorks()
+        {
+            run(login);
+            string data = Path.Combine(folder, "data.json");
+            File.WriteAllText(data, File.ReadAllText(data).Replace("TuiMPcO52qeKx/0BPn1Qv40e2GyG52kgbIur9/Q8yp8=", "changed"));
+            string screens = run("type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\ntap workOrderListingSwipeRefreshLayout\ndialog OK\n" +
+                "type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\n");
+            Assert.Contains("\"Session expired\"", after(screens, "tap workOrderListingSwipeRefreshLayout"));
+            Assert.Contains("== LoginActivity", after(screens, "dialog OK"));
+            Assert.DoesNotContain("Exception", screens);
+            Assert.Contains("== MainMenuActivity", screens.Substring(screens.LastIndexOf("> tap btnLogin", StringComparison.Ordinal)));
+        }
+
+        [Fact]
         public void PushedOrderIsAcknowledgedAndACallDeclined()
         {
-            string screens = run(login + "server assign WO2\ntap okButton\nserver call 2 1\ntap btnDecline\n");
-            Assert.Contains("#okButton \"OK\"", after(screens, "server assign WO2"));
-            Assert.DoesNotContain("workorder.ack", after(screens, "tap okButton"));
+            string screens = run(login + "server assign WO3\ntap okButton\nserver call 2 1\ntap btnDecline\n");
+            Assert.Contains("#okButton \"Accept\"", after(screens, "server assign WO3"));
+            Assert.Contains("server: received workorder.ack: {\"WorkerId\":1,\"WorkOrders\":[\"WO3\"]}", after(screens, "tap okButton"));
             Assert.Contains("IncomingCallActivity", after(screens, "server call"));
             Assert.Contains("server: worker 2 got conference: ''", after(screens, "tap btnDecline"));
         }

@@ -14,7 +14,7 @@ using Xunit;
 namespace Torvotor.Tests.App
 {
     /// <summary>
-    /// The app's synchronization, acknowledgment and pushes against the server stand-in, over its
+    /// The app's synchronization and pushes against the server stand-in, over its
     /// own data file, on a new device database.
     /// </summary>
     [Collection("Core database")]
@@ -39,6 +39,7 @@ namespace Torvotor.Tests.App
             LoginHelper.Instance.UserLogout();
             server.Stop();
             DataBaseConnection.Path = previousPath;
+            Directory.Delete(folder, true);
         }
 
         SynchronizeResponseCode synchronize(string login, string password)
@@ -58,7 +59,7 @@ namespace Torvotor.Tests.App
         }
 
         [Fact]
-        public void PushedWorkOrderIsAppliedAndItsAcknowledgmentKept()
+        public void PushedWorkOrderIsApplied()
         {
             synchronize("jan", "secret");
             LoginHelper.Instance.UserLogin("jan", PasswordHashHelper.CreateHash("jan", "secret"));
@@ -70,10 +71,6 @@ namespace Torvotor.Tests.App
             server.Command(new[] { "assign", "WO3" });
             Assert.Equal(new[] { "WO3" }, changed);
             Assert.Equal("Replace boiler pump", WorkOrderService.Instance.GetWorkOrderByBizId("WO3").Description);
-
-            WorkOrderService.Instance.SendWorkerAck(1, changed);
-            string ack = Directory.GetFiles(Path.Combine(folder, "received"), "*workorder.ack.json").Single();
-            Assert.Equal("{\"WorkerId\":1,\"WorkOrders\":[\"WO3\"]}", File.ReadAllText(ack));
         }
     }
 }

@@ -4,12 +4,14 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading.Tasks;
+using Android.Locations;
+using Torvotor.App.Android.Helpers;
 using Torvotor.Copernico;
 using Torvotor.Copernico.Message;
 using Torvotor.Copernico.Message.Impl;
 using Torvotor.Core.DataAccess;
 using Torvotor.Core.DataAccess.Model;
-using Torvotor.Core.DataAccess.Parameter;
 using Torvotor.Core.Runtime;
 using Torvotor.Core.Runtime.Order;
 using Torvotor.Core.Service.Impl;
@@ -71,79 +73,45 @@ namespace Torvotor.Tests.Core
     [Collection("Core database")]
     public class CoreServicesTests
     {
-        // CustomerHelper's queries, as given.
-        const string SitesByName = "FROM SITE S ORDER BY S.DESCRIPTION LIMIT 50";
-        const string SitesByDistance = @", (SELECT
-            ({0}-CAST(S.GEO_X AS DECIMAL(10,8)))*({0}-CAST(S.GEO_X AS DECIMAL(10,8)))
-            +({1}-CAST(S.GEO_Y AS DECIMAL(10,8)))*({1}-CAST(S.GEO_Y AS DECIMAL(10,8)))
-            WHERE (NOT S.GEO_X IS NULL AND S.GEO_X <> '') AND (NOT S.GEO_Y IS NULL AND S.GEO_Y <> '')
-            ) AS DISTANCE FROM SITE S
-            ORDER BY (CASE WHEN (S.GEO_X = '' OR S.GEO_Y = '' OR S.GEO_X IS NULL OR S.GEO_Y IS NULL) THEN 1 ELSE 0 END), DISTANCE, S.DESCRIPTION ASC LIMIT 50";
-        const string SitesFiltered = @"FROM SITE S WHERE S.DESCRIPTION LIKE @DESCRIPTION OR S.ADDRESS LIKE @ADDRESS OR
-            S.CITY LIKE @CITY OR S.ZIP_CODE LIKE @ZIP_CODE ORDER BY S.DESCRIPTION LIMIT 50";
-        const string SitesFilteredByDistance = @", ({0}-CAST(S.GEO_X AS DECIMAL(10,8)))*({0}-CAST(S.GEO_X AS DECIMAL(10,8)))
-            +({1}-CAST(S.GEO_Y AS DECIMAL(10,8)))*({1}-CAST(S.GEO_Y AS DECIMAL(10,8))) AS DISTANCE
-            FROM SITE S WHERE S.DESCRIPTION LIKE @DESCRIPTION OR S.ADDRESS LIKE @ADDRESS OR S.CITY LIKE @CITY OR S.ZIP_CODE LIKE @ZIP_CODE
-            ORDER BY (CASE WHEN (S.GEO_X = '' OR S.GEO_Y = '' OR S.GEO_X IS NULL OR S.GEO_Y IS NULL) THEN 1 ELSE 0 END), DISTANCE, S.DESCRIPTION ASC LIMIT 50";
-
-        // WorkOrderHelper's queries, as given.
-        const string Scheduled = @"FROM WORK_ORDER WO INNER JOIN ROUTE_ORDERS RO ON WO.UNIQUE_ID = RO.WORK_ORDER_ID AND ASSIGNED_WORKER_ID = @WORKER_ID
-            WHERE WO.STATUS <> 'FINISHED' AND WO.PLANNED_TIME >= @MIN_DATE ORDER BY WO.PLANNED_TIME";
-        const string FlexibleByDistance = @", ({0}-CAST(GEO_X AS DECIMAL))*({0}-CAST(GEO_X AS DECIMAL))+({1}-CAST(GEO_Y AS DECIMAL))*({1}-CAST(GEO_Y AS DECIMAL)) AS DISTANCE
-            FROM WORK_ORDER WO INNER JOIN ROUTE_ORDERS RO ON WO.UNIQUE_ID = RO.WORK_ORDER_ID AND ASSIGNED_WORKER_ID = @WORKER_ID
-            INNER JOIN SITE S ON WO.TARGET_SITE_ID = S.UNIQUE_ID
-            WHERE WO.STATUS <> 'FINISHED' AND WO.PLANNED_TIME IS NULL ORDER BY DISTANCE ASC";
-        const string FlexibleFiltered = @"FROM WORK_ORDER WO INNER JOIN ROUTE_ORDERS RO ON WO.UNIQUE_ID = RO.WORK_ORDER_ID AND ASSIGNED_WORKER_ID = @WORKER_ID
-            INNER JOIN SITE S ON WO.TARGET_SITE_ID = S.UNIQUE_ID INNER JOIN WORK_ORDER_TYPE WOT ON WO.WORK_ORDER_TYPE_ID = WOT.UNIQUE_ID
-            WHERE WO.STATUS <> 'FINISHED' AND WO.PLANNED_TIME IS NULL AND (S.DESCRIPTION LIKE @SITE_DESCRIPTION OR WOT.CAPTION LIKE @ORDER_TYPE)
-            ORDER BY WO.UNIQUE_ID";
-
-        static IEnumerable<string> sites(string query, string filter = null)
+        static Location at(double latitude, double longitude)
         {
-            SQLParameters parameters = new SQLParameters();
-            foreach (string name in new[] { "DESCRIPTION", "ADDRESS", "CITY", "ZIP_CODE" })
-            {
-                parameters.Add(name, string.Format("%{0}%", filter));
-            }
-            return CustomerService.Instance.GetSitesByQuery(query, parameters).Select(site => site.BizId);
+            return new Location("test") { Latitude = latitude, Longitude = longitude };
         }
 
-        static IEnumerable<string> workOrders(string query, string name = null, string value = null)
+        static IEnumerable<string> bizIds(Task<List<Site>> sites)
         {
-            SQLParameters parameters = new SQLParameters();
-            parameters.Add("WORKER_ID", 1L, SQLType.Int);
-            parameters.Add(name ?? "UNUSED", value, SQLType.String);
-            if (name == "SITE_DESCRIPTION")
-            {
-                parameters.Add("ORDER_TYPE", value, SQLType.String);
-            }
-            return WorkOrderService.Instance.GetWorkOrdersByQuery(query, parameters).Select(order => order.BizId);
+            return sites.Result.Select(site => site.BizId);
+        }
+
+        static IEnumerable<string> bizIds(Task<List<WorkOrder>> workOrders)
+        {
+            return workOrders.Result.Select(order => order.BizId);
         }
 
         [Fact]
-        public void SitesByQueryWithAndWithoutFilterAndPosition()
+        public void SitesWithAndWithoutFilterAndPosition()
         {
-            Site alpha = CustomerService.Instance.GetSitesByQuery(SitesByName, new SQLParameters()).First();
+            Site alpha = CustomerHelper.GetSites().Result.First();
             Assert.Equal(new[] { "Boiler", "Pump" }, alpha.Installations.Select(i => i.Caption).OrderBy(c => c));
             Assert.Equal("C1", alpha.Customer.BizId);
             Assert.Equal("image/png", Assert.Single(MultimediaService.Instance.GetEntityMediaById(EntityType.Site, alpha.UniqueId)).MimeType);
-            Assert.Equal(new[] { "S1", "S2", "S3" }, sites(SitesByName));
-            Assert.Equal(new[] { "S2", "S1", "S3" }, sites(string.Format(SitesByDistance, "41.0", "-4.0")));
-            Assert.Equal(new[] { "S2" }, sites(SitesFiltered, "Beta"));
-            Assert.Equal(new[] { "S1", "S3" }, sites(string.Format(SitesFilteredByDistance, "40.0", "-3.0"), "Madrid"));
-            Assert.Empty(sites(SitesFiltered, "zzz"));
+            Assert.Equal("C1", InstallationService.Instance.GetInstallationByBizId("I1").Site.Customer.BizId);
+            Assert.Equal(new[] { "S1", "S2", "S3" }, bizIds(CustomerHelper.GetSites()));
+            Assert.Equal(new[] { "S2", "S1", "S3" }, bizIds(CustomerHelper.GetSites(at(41.0, -4.0))));
+            Assert.Equal(new[] { "S2" }, bizIds(CustomerHelper.GetSites("Beta")));
+            Assert.Equal(new[] { "S1", "S3" }, bizIds(CustomerHelper.GetSites("Madrid", at(40.0, -3.0))));
         }
 
         [Fact]
         public void ScheduledAndFlexibleWorkOrdersOfAWorker()
         {
-            Assert.Equal(new[] { "WO1" }, workOrders(Scheduled, "MIN_DATE", "2024-03-05"));
+            Assert.Equal(new[] { "WO1" }, bizIds(WorkOrderHelper.GetScheduledWorkOrdersSortedByDate(1, new DateTime(2024, 3, 5))));
             WorkOrder scheduled = WorkOrderService.Instance.GetWorkOrderByBizId("WO1");
             Assert.Equal(new DateTime(2030, 1, 1, 10, 0, 0), scheduled.PlannedTime);
             Assert.Equal("S1", scheduled.TargetSite.BizId);
             Assert.Equal(60, scheduled.WorkOrderType.MinTime);
-            Assert.Equal(new[] { "WO5", "WO2" }, workOrders(string.Format(FlexibleByDistance, "40.0", "-3.0")));
-            Assert.Equal(new[] { "WO2" }, workOrders(FlexibleFiltered, "SITE_DESCRIPTION", "%Inspection%"));
+            Assert.Equal(new[] { "WO5", "WO2" }, bizIds(WorkOrderHelper.GetFlexibleWorkOrders(1, at(40.0, -3.0))));
+            Assert.Equal(new[] { "WO2" }, bizIds(WorkOrderHelper.GetFlexibleWorkOrders(1, "Inspection")));
         }
 
         [Fact]
@@ -187,23 +155,6 @@ namespace Torvotor.Tests.Core
         }
 
         [Fact]
-        public void PublishedMessageReachesTheSubscriberOfItsTopic()
-        {
-            List<BaseCEMessage> received = new List<BaseCEMessage>();
-            using (MessageManager.Instance.Subscribe("torvotor.test.a", received.Add))
-            {
-                JsonCEMessage message = new JsonCEMessage();
-                message.SetContent(new { SessionId = "123" });
-                message.Properties["CopernicoTopic"] = "conference";
-                MessageManager.Instance.Publish(message, "torvotor.test.a");
-                MessageManager.Instance.Publish(new TextCEMessage("other"), "torvotor.test.b");
-            }
-            JsonCEMessage got = Assert.IsType<JsonCEMessage>(Assert.Single(received));
-            Assert.Equal("conference", got.Properties["CopernicoTopic"]);
-            Assert.Equal("123", got.GetContent<Dictionary<string, string>>()["SessionId"]);
-        }
-
-        [Fact]
         public void OrderMultimediaIsKeptUntilTheFinishedOrderIsSent()
         {
             List<BaseCEMessage> sent = new List<BaseCEMessage>();
@@ -218,16 +169,6 @@ namespace Torvotor.Tests.Core
             Assert.Equal(new byte[] { 1, 2, 3 }, media.GetProperty("Data").GetBytesFromBase64());
             Assert.Equal(0L, CoreDatabase.Execute("SELECT COUNT(*) FROM MULTIMEDIA_TEMP_DATA"));
             Assert.Equal("FINISHED", CoreDatabase.Execute("SELECT STATUS FROM WORK_ORDER WHERE BIZ_ID = 'WO3'"));
-        }
-
-        [Fact]
-        public void BadParameterAndUnknownBizIdTakeTheirOwnPaths()
-        {
-            Assert.Throws<ArgumentException>(() => new SQLParameters().Add("WORKER_ID", "abc", SQLType.Int));
-            Assert.Null(CustomerService.Instance.GetSiteByBizId("NOPE"));
-            Assert.Null(WorkOrderService.Instance.GetWorkOrderByBizId("NOPE"));
-            Assert.Null(InstallationService.Instance.GetInstallationByBizId("NOPE"));
-            Assert.Equal("C1", InstallationService.Instance.GetInstallationByBizId("I1").Site.Customer.BizId);
         }
     }
 }

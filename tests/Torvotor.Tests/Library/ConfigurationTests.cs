@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Torvotor.Tests.Library
 {
-    public class ConfigurationTests
+    public class ConfigurationTests : System.IDisposable
     {
         // The same place that ConfigurationManager reads and writes.
         static readonly string configFile = Path.GetDirectoryName(
@@ -22,8 +22,18 @@ namespace Torvotor.Tests.Library
                 "<connection encrypted='true'><add key='user' value='tech'/></connection></configuration>");
             handler.EncryptNode(document.SelectSingleNode("configuration/connection"));
             document.Save(configFile);
+            load();
+        }
+
+        static void load()
+        {
             typeof(ConfigurationManager).GetMethod("LoadConfigurationFile", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, null);
+        }
+
+        public void Dispose()
+        {
+            File.Delete(configFile);
         }
 
         [Theory]
@@ -38,12 +48,17 @@ namespace Torvotor.Tests.Library
             Assert.Equal("tech", section["user"]);
 
             section.Add("user", "supervisor");
+            section.Add("password", "Spring-2026");
             ConfigurationManager.SaveConfiguration();
 
             string saved = File.ReadAllText(configFile);
-            Assert.DoesNotContain("supervisor", saved);
-            Assert.Contains("encrypted=\"true\"", saved);
-            Assert.Equal("supervisor", ((CollectionSectionHandler)ConfigurationManager.GetSection("connection"))["user"]);
+            load();
+            CollectionSectionHandler reloaded = (CollectionSectionHandler)ConfigurationManager.GetSection("connection");
+            foreach (string key in new[] { "user", "password" })
+            {
+                Assert.DoesNotContain(section[key], saved);
+                Assert.Equal(section[key], reloaded[key]);
+            }
             Assert.Throws<System.ArgumentException>(() => ConfigurationManager.GetSection("undeclared"));
         }
     }

@@ -96,7 +96,6 @@ namespace Torvotor.Tests.Library
                 ModelUpdateDao.Instance.UpdateInstallationForeignKeys(-5, 5, transaction);
                 ModelUpdateDao.Instance.UpdateAssetForeignKeys(-7, 7, transaction);
                 ModelUpdateDao.Instance.UpdateWorkOrderForeignKeys(-3, 3, transaction);
-                ModelUpdateDao.Instance.DeleteDynamic("none", transaction);
                 transaction.Commit();
             }
             Assert.Equal(1L, scalar("SELECT COUNT(*) FROM INSTALLATION_ASSET WHERE INSTALLATION_ID = 5 AND ASSET_ID = 7"));

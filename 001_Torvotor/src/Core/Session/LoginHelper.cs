@@ -34,6 +34,10 @@ namespace Torvotor.Core.Session
         /// </summary>
         public Worker User { get; private set; }
 
+        /// <summary>
+        /// After a log-out the runtime stays, disposed, until the next login: screens that close
+        /// with the session still unsubscribe from it.
+        /// </summary>
         public MobileRuntime Runtime { get; private set; }
 
         /// <summary>
@@ -67,7 +71,6 @@ namespace Torvotor.Core.Session
             {
                 Runtime.Dispose();
             }
-            Runtime = null;
             User = null;
         }
     }

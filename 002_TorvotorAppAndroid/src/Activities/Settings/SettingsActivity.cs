@@ -40,13 +40,28 @@ namespace Torvotor.App.Android.Activities.Settings
             this.ActionBar.SetDisplayShowHomeEnabled(true);
             AddPreferencesFromResource(Resource.Xml.settings);
 
+            // The server address and port are the app's settings, which its connections read.
+            var settingChangeListener = new PreferenceChangeListener
+            {
+                PreferenceChanged = (preference, newValue) =>
+                {
+                    preference.Summary = newValue.ToString();
+                    AppSettingsService.Instance.SaveOrUpdateSetting(preference.Key, preference.Summary);
+                    return true;
+                }
+            };
+
             var serverPreference = (EditTextPreference)FindPreference("server.address");
             serverPreference.Summary = AppSettingsService.Instance.GetSafeSetting("server.address", string.Empty);
             serverPreference.Text = serverPreference.Summary;
+            serverPreference.OnPreferenceClickListener = new DefaultTextPreferenceClickListener();
+            serverPreference.OnPreferenceChangeListener = settingChangeListener;
 
             serverPreference = (EditTextPreference)FindPreference("nms.port");
             serverPreference.Summary = AppSettingsService.Instance.GetSafeSetting("nms.port", string.Empty);
             serverPreference.Text = serverPreference.Summary;
+            serverPreference.OnPreferenceClickListener = new DefaultTextPreferenceClickListener();
+            serverPreference.OnPreferenceChangeListener = settingChangeListener;
 
             var forceSyncPreference = FindPreference("initialsync.force");
             // Shows the stored force-sync value, or "FALSE" when none is saved.

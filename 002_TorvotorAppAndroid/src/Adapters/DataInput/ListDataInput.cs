@@ -7,8 +7,7 @@ using Torvotor.Core.DataAccess.Model;
 
 namespace Torvotor.App.Android.Adapters.DataInput {
     /// <summary>
-    /// A data collection: the user adds values one by one (a long press on the list drops the
-    /// last); Value holds them one a line.
+    /// A data collection: the user adds values one by one; Value holds them one a line.
     /// </summary>
     public class ListDataInput : AbstractDataInput {
 
@@ -29,12 +28,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
                 setValues(Convert.ToString(Value).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Concat(new[] { holder.TextInput.Text }));
                 holder.TextInput.Text = string.Empty;
             }
-        }
-
-        private void removeValue(object sender, View.LongClickEventArgs e) {
-            var values = Convert.ToString(Value).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            if ((string) ((View) sender).Tag == item.BizId && values.Length > 0)
-                setValues(values.Take(values.Length - 1));
         }
 
         private void setValues(System.Collections.Generic.IEnumerable<string> values) {
@@ -63,8 +56,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             var addButton = convertView.FindViewById<Button>(Resource.Id.dataInputListAddButton);
             addButton.Click -= addValue;
             addButton.Click += addValue;
-            holder.TextValues.LongClick -= removeValue;
-            holder.TextValues.LongClick += removeValue;
 
             addButton.Tag = item.BizId;
             holder.TextValues.Tag = item.BizId;

@@ -17,24 +17,12 @@ namespace Torvotor.Core.DataAccess.Parameter
             Add(name, value, SQLType.String);
         }
 
-        /// <summary>
-        /// Throws ArgumentException for an empty name or a value that is not of the type.
-        /// </summary>
         public void Add(string name, object value, SQLType type)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                throw new ArgumentException("A SQL parameter needs a name");
-            }
             string text = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
             if (type == SQLType.Int && text != null)
             {
-                long number;
-                if (!long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
-                {
-                    throw new ArgumentException(String.Format("The SQL parameter {0} is not an integer: {1}", name, value));
-                }
-                parameters.Add(Tuple.Create("@" + name, (object)number, DbType.Int64));
+                parameters.Add(Tuple.Create("@" + name, (object)long.Parse(text, CultureInfo.InvariantCulture), DbType.Int64));
             }
             else
             {

@@ -81,13 +81,15 @@ namespace Torvotor.Core.Service.Impl
 
         /// <summary>
         /// The asset types whose consumed amounts the worker gives when finishing an order of this
-        /// type (those of the operation with the type's UniqueId).
+        /// type: those that the type's operations affect.
         /// </summary>
         public List<AssetType> GetAssetTypes(WorkOrderType workOrderType)
         {
             using (IDbConnection connection = DataBaseConnection.Open())
             {
-                return WorkOrderDao.Instance.GetAssetTypes(workOrderType.UniqueId, connection);
+                List<AssetAffected> assetsAffected = OperationDao.Instance.GetOperationsByType((int)workOrderType.UniqueId, "%", connection)
+                    .SelectMany(operation => OperationDao.Instance.GetAssetAffectedByOperation(operation.UniqueId, connection)).ToList();
+                return WorkOrderDao.Instance.GetAssetTypes(assetsAffected, connection);
             }
         }
 

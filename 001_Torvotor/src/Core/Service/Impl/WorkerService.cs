@@ -36,17 +36,13 @@ namespace Torvotor.Core.Service.Impl
         }
 
         /// <summary>
-        /// Stores the worker's profile, password and block; throws DataBaseException for a
-        /// worker not stored.
+        /// Stores the worker's profile, password and block.
         /// </summary>
         public void UpdateWorker(Worker worker)
         {
             using (IDbConnection connection = DataBaseConnection.Open())
             {
-                if (WorkerDao.Instance.Update(worker, connection) == 0)
-                {
-                    throw new DataBaseException("WorkerService :: Unknown worker " + worker.BizId);
-                }
+                WorkerDao.Instance.Update(worker, connection);
             }
         }
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Torvotor.Common.Logging;
 using Torvotor.Core.DataAccess;
 using Torvotor.Core.DataAccess.Dao.Impl;
@@ -21,7 +20,6 @@ namespace Torvotor.Core.Service.ModelUpdater
     /// </summary>
     public class ModelUpdaterService
     {
-        private static readonly Regex sqlName = new Regex("^[A-Za-z_][A-Za-z0-9_]*$");
         private static readonly ModelUpdaterService instance = new ModelUpdaterService();
 
         private ModelUpdaterService()
@@ -40,7 +38,7 @@ namespace Torvotor.Core.Service.ModelUpdater
             {
                 foreach (ModelUpdate update in updates)
                 {
-                    string table = name(update.Table);
+                    string table = update.Table;
                     string bizId;
                     long? uniqueId = update.Values.TryGetValue("BIZ_ID", out bizId)
                         ? ModelUpdateDao.Instance.GetIdByBizId(table, bizId, connection)
@@ -53,24 +51,15 @@ namespace Torvotor.Core.Service.ModelUpdater
                         }
                     }
                     else if (!uniqueId.HasValue || ModelUpdateDao.Instance.UpdateById(table,
-                        String.Join(", ", update.Values.Select(v => name(v.Key) + " = " + literal(v.Value))), uniqueId.Value, transaction) == 0)
+                        String.Join(", ", update.Values.Select(v => v.Key + " = " + literal(v.Value))), uniqueId.Value, transaction) == 0)
                     {
-                        ModelUpdateDao.Instance.Insert(table, String.Join(", ", update.Values.Keys.Select(name)),
+                        ModelUpdateDao.Instance.Insert(table, String.Join(", ", update.Values.Keys),
                             String.Join(", ", update.Values.Values.Select(literal)), transaction);
                     }
                 }
                 transaction.Commit();
             }
             ApplicationLogging.LogInfo("ModelUpdaterService :: {0} model updates applied", updates.Count);
-        }
-
-        private static string name(string value)
-        {
-            if (value == null || !sqlName.IsMatch(value))
-            {
-                throw new DataBaseException("ModelUpdaterService :: Invalid table or column name: " + value);
-            }
-            return value;
         }
 
         private static string literal(string value)

@@ -120,6 +120,11 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 
             Activity.RunOnUiThread(() =>
             {
+                if (!reloadList)
+                {
+                    // Loading more appends only the orders that the list doesn't show yet.
+                    flexibleWorkOrders = flexibleWorkOrders.Where(wo => workOrderAdapter.WorkOrders.All(shown => shown.BizId != wo.BizId)).ToList();
+                }
                 if (reloadList)
                 {
                     this.workOrderAdapter.SetWorkOrders(flexibleWorkOrders);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Torvotor.Core.DataAccess.Model;
 using Torvotor.Core.DataAccess.Parameter;
 using Torvotor.Core.Service.ModelUpdater.Dto;
@@ -108,22 +109,23 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
         }
 
         /// <summary>
-        /// The asset types the operation affects, directly or through their group, each with its
-        /// group (a type without one is its own group) and dynamic properties.
+        /// The asset types that the affected entries name, directly or through their group, each
+        /// with its group (a type without one is its own group) and dynamic properties.
         /// </summary>
-        public List<AssetType> GetAssetTypes(long operationId, IDbConnection connection)
+        public List<AssetType> GetAssetTypes(List<AssetAffected> assetsAffected, IDbConnection connection)
         {
             Dictionary<long, AssetType> types = new Dictionary<long, AssetType>();
             Dictionary<long, GroupAssetType> groups = new Dictionary<long, GroupAssetType>();
+            foreach (AssetAffected assetAffected in assetsAffected)
             using (IDbCommand sqlCommand = connection.CreateCommand())
             {
-                sqlCommand.CommandText = @"SELECT DISTINCT AT.UNIQUE_ID, AT.BIZ_ID, AT.CAPTION, GAT.UNIQUE_ID, GAT.CAPTION, DP.NAME, DP.VALUE
-                    FROM OPERATION_ASSET_AFFECTED OAA
-                    INNER JOIN ASSET_TYPE AT ON OAA.ASSET_TYPE_ID = AT.UNIQUE_ID OR OAA.GROUP_ASSET_TYPE_ID = AT.GROUP_ASSET_TYPE_ID
+                sqlCommand.CommandText = @"SELECT AT.UNIQUE_ID, AT.BIZ_ID, AT.CAPTION, GAT.UNIQUE_ID, GAT.CAPTION, DP.NAME, DP.VALUE
+                    FROM ASSET_TYPE AT
                     LEFT JOIN GROUP_ASSET_TYPE GAT ON GAT.UNIQUE_ID = AT.GROUP_ASSET_TYPE_ID
                     LEFT JOIN DYNAMIC_PROPERTY DP ON DP.EUID_HASH = AT.EUID_HASH
-                    WHERE OAA.OPERATION_ID = @OPERATION_ID ORDER BY COALESCE(GAT.CAPTION, AT.CAPTION), AT.CAPTION";
-                SQLCommandHelper.InsertParameter(sqlCommand, "@OPERATION_ID", operationId, DbType.Int64);
+                    WHERE AT.UNIQUE_ID = @ASSET_TYPE_ID OR AT.GROUP_ASSET_TYPE_ID = @GROUP_ASSET_TYPE_ID";
+                SQLCommandHelper.InsertParameter(sqlCommand, "@ASSET_TYPE_ID", assetAffected.AssetTypeId, DbType.Int64);
+                SQLCommandHelper.InsertParameter(sqlCommand, "@GROUP_ASSET_TYPE_ID", assetAffected.GroupAssetTypeId, DbType.Int64);
                 using (IDataReader reader = SQLCommandHelper.ExecuteQuery(sqlCommand))
                 {
                     while (reader.Read())
@@ -151,7 +153,7 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
                     }
                 }
             }
-            return new List<AssetType>(types.Values);
+            return types.Values.OrderBy(type => type.GroupAssetType.Caption).ThenBy(type => type.Caption).ToList();
         }
 
         public int UpdateStatus(string bizId, string status, IDbConnection connection)
