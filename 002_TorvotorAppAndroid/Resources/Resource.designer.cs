@@ -297,6 +297,7 @@ namespace Torvotor.App.Android
             public const int Error_DocumentsHandlerNotInstalled = 0x7f0a0004;
             public const int Flex_is_avail = 0x7f0a0005;
             public const int LoginError = 0x7f0a0006;
+            public const int New_message = 0x7f0a0024;
             public const int New_work_order = 0x7f0a0007;
             public const int Ok = 0x7f0a0008;
             public const int One_new_wo_assigned = 0x7f0a0009;

@@ -9,6 +9,7 @@ using Android.App;
 using Android.Content;
 using Android.Gms.Maps.Model;
 using Android.Runtime;
+using Torvotor.App.Android.Activities;
 using Torvotor.App.Android.Activities.Common;
 using Torvotor.App.Android.Helpers;
 using Torvotor.App.Android.Services.GPS;
@@ -112,7 +113,8 @@ namespace Torvotor.App.Android
 
         /// <summary>
         /// Hands the call notices sent to the logged-in worker (CopernicoTopic "conference": a
-        /// call request, or an empty text to hang up) to the call receiver as broadcasts.
+        /// call request, or an empty text to hang up) to the call receiver as broadcasts, and shows
+        /// their text messages (CopernicoTopic "message") as the app's notification.
         /// </summary>
         public static void ListenForCalls()
         {
@@ -131,6 +133,12 @@ namespace Torvotor.App.Android
                         Intent intent = new Intent(Constants.ConferenceIntent);
                         intent.PutExtra(Constants.ConferenceSessionId, textMessage.Text);
                         Application.Context.SendBroadcast(intent);
+                    }
+                    else if (textMessage != null && message.Properties.TryGetValue("CopernicoTopic", out topic) && topic == "message")
+                    {
+                        Intent intent = new Intent(Context, typeof(MessageDetailsActivity));
+                        intent.PutExtra(Constants.NewMessageKey, textMessage.Text);
+                        notify(Resource.String.New_message, textMessage.Text, intent);
                     }
                 });
             }
@@ -153,6 +161,22 @@ namespace Torvotor.App.Android
             intent.PutExtra("Flexible.WorkOrders.Counts", workOrders.Count(workOrder => !workOrder.PlannedTime.HasValue));
             intent.PutExtra("WORK_ORDER_BIZ_ID", string.Join(",", workOrdersBizId));
             Context.StartActivity(intent);
+            notify(Resource.String.New_work_order, Context.GetString(Resource.String.One_new_wo_assigned), new Intent(Context, typeof(NotificationActivity)));
+        }
+
+        /// <summary>
+        /// Posts the app's notification, replacing the one before; a tap starts the intent.
+        /// </summary>
+        static void notify(int title, string text, Intent intent)
+        {
+            Notification notification = new Notification.Builder(Context)
+                .SetContentTitle(Context.GetString(title))
+                .SetContentText(text)
+                .SetSmallIcon(Resource.Drawable.actionbar_logo)
+                .SetContentIntent(PendingIntent.GetActivity(Context, 0, intent, PendingIntentFlags.UpdateCurrent))
+                .SetAutoCancel(true)
+                .Build();
+            ((NotificationManager)Context.GetSystemService(NotificationService)).Notify(Constants.AppNotificationId, notification);
         }
 
         /// <summary>

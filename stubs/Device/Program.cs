@@ -33,6 +33,7 @@ static class Device
 		["camera"] = (a, rest) => { if (!DeviceHost.TakePicture()) Say("the camera is not open"); },
 		["sensor"] = (a, rest) => DeviceHost.SenseMotion(a.Select(x => (float)Num(x)).ToArray()),
 		["server"] = (a, rest) => server.Command(a),
+		["notification"] = (a, rest) => { if (!DeviceHost.TapNotification(int.Parse(a[0]))) Say($"no notification {a[0]}"); },
 	};
 
 	static TorvotorServer.Server server;
@@ -220,6 +221,8 @@ static class Device
 				}
 			}
 		}
+		int n = 0;
+		foreach (var notification in DeviceHost.Notifications) s.AppendLine($"notification [{n++}] {notification}");
 		Console.Write(s.ToString());
 		Console.Out.Flush();
 	}

@@ -17,7 +17,7 @@ namespace Android.App
 	public enum Result { Canceled = 0, Ok = -1 }
 	public enum StartCommandResult { Sticky = 1 }
 	[Flags] public enum StartCommandFlags { }
-	[Flags] public enum PendingIntentFlags { }
+	[Flags] public enum PendingIntentFlags { UpdateCurrent = 134217728 }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ActivityAttribute : Attribute
@@ -63,6 +63,32 @@ namespace Android.App
 		PendingIntent(Intent intent) { Intent = intent; }
 		internal Intent Intent { get; }
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+	}
+
+	public class Notification : Java.Lang.Object
+	{
+		internal string Title, Text;
+		internal PendingIntent ContentIntent;
+
+		public class Builder : Java.Lang.Object
+		{
+			readonly Notification notification = new Notification();
+			public Builder(Context context) { }
+			public Builder SetContentTitle(string title) { notification.Title = title; return this; }
+			public Builder SetContentText(string text) { notification.Text = text; return this; }
+			public Builder SetSmallIcon(int icon) => this;
+			public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
+			public Builder SetAutoCancel(bool autoCancel) => this;
+			public Notification Build() => notification;
+		}
+	}
+
+	// The status bar: posted notifications, one per id, until tapped or cancelled.
+	public class NotificationManager : Java.Lang.Object
+	{
+		internal static readonly SortedDictionary<int, Notification> Posted = new SortedDictionary<int, Notification>();
+		public void Notify(int id, Notification notification) { lock (Posted) Posted[id] = notification; }
+		public void Cancel(int id) { lock (Posted) Posted.Remove(id); }
 	}
 
 	public enum ActionBarNavigationMode { List = 1 }

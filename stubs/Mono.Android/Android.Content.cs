@@ -20,6 +20,7 @@ namespace Android.Content
 		public const string InputMethodService = "input_method";
 		public const string LocationService = "location";
 		public const string SensorService = "sensor";
+		public const string NotificationService = "notification";
 
 		protected Context() { }
 		protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -57,6 +58,7 @@ namespace Android.Content
 			InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
 			LocationService => Android.Locations.LocationManager.Instance,
 			SensorService => Android.Hardware.SensorManager.Instance,
+			NotificationService => new Android.App.NotificationManager(),
 			_ => null
 		};
 	}

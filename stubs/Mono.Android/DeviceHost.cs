@@ -257,6 +257,26 @@ namespace Android.Runtime
 		}
 
 		// ---- hardware the user works ----
+		public static IEnumerable<string> Notifications
+		{
+			get { lock (NotificationManager.Posted) return NotificationManager.Posted.Values.Select(n => $"{n.Title}: {n.Text}").ToList(); }
+		}
+
+		// Taps the n-th posted notification: it goes, and its intent's activity starts as the launcher would.
+		public static bool TapNotification(int n)
+		{
+			Notification notification;
+			lock (NotificationManager.Posted)
+			{
+				var entry = NotificationManager.Posted.ElementAtOrDefault(n);
+				if (entry.Value == null) return false;
+				NotificationManager.Posted.Remove(entry.Key);
+				notification = entry.Value;
+			}
+			if (notification.ContentIntent != null) StartActivity(Application.Context, notification.ContentIntent.Intent, -1);
+			return true;
+		}
+
 		public static void SetLocation(double latitude, double longitude) => Android.Locations.LocationManager.Instance.Deliver(latitude, longitude);
 
 		public static void SenseMotion(params float[] values) => Android.Hardware.SensorManager.Instance.Deliver(values);

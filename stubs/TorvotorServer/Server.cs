@@ -74,6 +74,7 @@ namespace TorvotorServer
         /// "assign &lt;work order BizId&gt;": sends the order and its route rows to the workers the
         /// routes name. "call &lt;caller worker id&gt; &lt;called worker id&gt;": a call request from
         /// one worker to another; what reaches the caller afterwards (a hang-up) is printed.
+        /// "message &lt;worker id&gt; &lt;text&gt;": a text message to the worker.
         /// </summary>
         public void Command(string[] args)
         {
@@ -108,9 +109,16 @@ namespace TorvotorServer
                     WorkerName = value(caller, "NAME") + " " + value(caller, "SURE_NAME") }, null);
                 Console.WriteLine("server: call {0} from worker {1} to worker {2}", sessionId, args[1], args[2]);
             }
+            else if (args.Length > 2 && args[0] == "message")
+            {
+                TextCEMessage message = new TextCEMessage(string.Join(" ", args.Skip(2)));
+                message.Properties["CopernicoTopic"] = "message";
+                messages.Publish(message, userTopic(args[1]));
+                Console.WriteLine("server: message sent to worker " + args[1]);
+            }
             else
             {
-                Console.WriteLine("server: commands: assign <work order BizId>, call <caller worker id> <called worker id>");
+                Console.WriteLine("server: commands: assign <work order BizId>, call <caller worker id> <called worker id>, message <worker id> <text>");
             }
         }
 

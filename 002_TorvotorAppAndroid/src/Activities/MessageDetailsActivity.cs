@@ -7,7 +7,7 @@ namespace Torvotor.App.Android.Activities
 {
     /// <summary>
     /// SingleTask means a new message intent can reuse the running instance. OnCreate does not run
-    /// again in that case, so the text is not updated.
+    /// again in that case; OnNewIntent shows the new text.
     /// </summary>
     [Activity(Theme = "@style/Torvotor.App", MainLauncher = false, ScreenOrientation=ScreenOrientation.Portrait, LaunchMode = LaunchMode.SingleTask)]
     public class MessageDetailsActivity : Activity
@@ -22,6 +22,12 @@ namespace Torvotor.App.Android.Activities
             string message = Intent.Extras.GetString("Torvotor.New.Message");
             TextView messageTextView = FindViewById<TextView>(Resource.Id.MessageDetailTextView);
             messageTextView.Text = message;
+        }
+
+        protected override void OnNewIntent(global::Android.Content.Intent intent)
+        {
+            base.OnNewIntent(intent);
+            FindViewById<TextView>(Resource.Id.MessageDetailTextView).Text = intent.Extras.GetString(Constants.NewMessageKey);
         }
     }
 }

@@ -141,6 +141,15 @@ namespace Torvotor.Tests.App
         }
 
         [Fact]
+        public void TextMessageIsNotifiedAndOpensItsDetails()
+        {
+            string screens = run(login + "server message 2 For Eva\nserver message 1 Pump P-100 pressure drop\nnotification 0\n");
+            Assert.DoesNotContain("notification [0]", after(screens, "server message 2"));
+            Assert.Contains("notification [0] New message: Pump P-100 pressure drop", after(screens, "server message 1"));
+            Assert.Contains("#MessageDetailTextView \"Pump P-100 pressure drop\"", after(screens, "notification 0"));
+        }
+
+        [Fact]
         public void ProfileEditIsSaved()
         {
             string screens = run(login + "menu menu_profile\ntap actionbar_button\ntype username Janko\ntap actionbar_button\nscreen\n");
