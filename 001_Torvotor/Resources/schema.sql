@@ -191,4 +191,5 @@ INSERT INTO SYSTEM_PROPERTY (NAME, VALUE) VALUES ('mobile.db.version', '1');
 INSERT INTO APP_SETTING (KEY, VALUE) VALUES
     ('server.address', '127.0.0.1'),
     ('nms.port', '61616'),
+    ('directions.url', 'http://127.0.0.1:8082/maps/api/directions/json'),
     ('initialsync.force', 'FALSE');

@@ -50,6 +50,9 @@ static class Device
 			if (File.Exists(Path.Combine(dir.FullName, "stubs", "TorvotorServer", "data.json"))) serverFolder = Path.Combine(dir.FullName, "stubs", "TorvotorServer");
 		server = new TorvotorServer.Server(serverFolder);
 		server.Start();
+		server.ServeMedia();
+		// The directions service's stand-in too, at the address in its directions.json.
+		Directions.DirectionsService.Start();
 		var name = args.FirstOrDefault(a => !a.Contains('='));
 		var activity = name == null ? DeviceHost.MainActivity : DeviceHost.FindActivity(name);
 		if (activity == null) { Console.Error.WriteLine($"device: no activity {name ?? "with MainLauncher = true"}"); return 1; }

@@ -1,7 +1,9 @@
 // Stand-in for Xamarin.Android's device hardware namespaces (Android.Locations, Android.Hardware,
-// Android.Nfc, Android.Media): a location, sensor readings and NFC tags that the user gives through DeviceHost.
+// Android.Nfc, Android.Media): a location, sensor readings and NFC tags that the user gives through DeviceHost,
+// and a geocoder that reads its own address table.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
@@ -78,11 +80,17 @@ namespace Android.Locations
 		public double Longitude { get; set; }
 	}
 
-	// No network geocoding service on the device: no address is found.
+	// Finds addresses in the table addresses.txt beside the device (from stubs/Mono.Android, which a user
+	// can edit): "address | latitude | longitude" a line. An address not in it gives an empty list.
 	public class Geocoder : Java.Lang.Object
 	{
 		public Geocoder(Context context) { }
-		public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.FromResult<IList<Address>>(new List<Address>());
+		public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.FromResult<IList<Address>>(
+			System.IO.File.ReadLines(System.IO.Path.Combine(DeviceHost.BaseDir, "addresses.txt")).Select(line => line.Split('|'))
+				.Where(cells => cells.Length == 3 && string.Equals(cells[0].Trim(), locationName?.Trim(), StringComparison.OrdinalIgnoreCase))
+				.Take(maxResults)
+				.Select(cells => new Address { Latitude = double.Parse(cells[1], CultureInfo.InvariantCulture), Longitude = double.Parse(cells[2], CultureInfo.InvariantCulture) })
+				.ToList());
 	}
 }
 

@@ -126,16 +126,66 @@ namespace TorvotorServer
         void synchronize(SyncRequest request)
         {
             List<ModelUpdate> rows = data.Rows;
-            // Media lie in this folder; the device reads them from their full path.
-            foreach (ModelUpdate media in rows.Where(row => row.Table == "ENTITY_MEDIA" && !Path.IsPathRooted(value(row, "URL"))))
+            // Media lie in this folder and are served over HTTP (ServeMedia); the device downloads them from their URL.
+            foreach (ModelUpdate media in rows.Where(row => row.Table == "ENTITY_MEDIA"))
             {
-                media.Values["URL"] = Path.Combine(Path.GetFullPath(folder), value(media, "URL"));
+                media.Values["URL"] = new Uri(new Uri(httpPrefix), value(media, "URL")).AbsoluteUri;
             }
             bool known = rows.Any(row => row.Table == "WORKER" && string.Equals(value(row, "LOGIN"), request.Login, StringComparison.OrdinalIgnoreCase)
                 && value(row, "PASSWORD") == request.Password);
             SynchronizeResponseCode code = known ? SynchronizeResponseCode.CompletedSuccessfully : SynchronizeResponseCode.UnableAuthenticateUser;
             publish(request.ReplyTo, "sync", known ? rows : new List<ModelUpdate>(), code.ToString());
             Console.WriteLine("server: sync for {0}: {1}, {2} rows", request.Login, code, known ? rows.Count : 0);
+        }
+
+        /// <summary>
+        /// Where media are served: data.json's "Address" (default 127.0.0.1) and "HttpPort" (default 8081).
+        /// </summary>
+        string httpPrefix
+        {
+            get
+            {
+                JsonElement root = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "data.json"))).RootElement, address, port;
+                return string.Format("http://{0}:{1}/", root.TryGetProperty("Address", out address) ? address.GetString() : "127.0.0.1",
+                    root.TryGetProperty("HttpPort", out port) ? port.GetInt32() : 8081);
+            }
+        }
+
+        /// <summary>
+        /// Serves the files of media/ over HTTP on this machine at httpPrefix, printing each request;
+        /// a sync gives each media row its URL there.
+        /// </summary>
+        public void ServeMedia()
+        {
+            string prefix = httpPrefix, media = Path.Combine(Path.GetFullPath(folder), "media") + Path.DirectorySeparatorChar;
+            System.Net.HttpListener listener = new System.Net.HttpListener();
+            listener.Prefixes.Add(prefix);
+            try
+            {
+                listener.Start();
+            }
+            catch (System.Net.HttpListenerException e)
+            {
+                Console.WriteLine("server: cannot serve media at {0}: {1}", prefix, e.Message);
+                return;
+            }
+            Console.WriteLine("server: serving media at " + prefix + "media/");
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (true)
+                {
+                    System.Net.HttpListenerContext context = await listener.GetContextAsync();
+                    string path = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+                    bool found = path.StartsWith(media) && File.Exists(path);
+                    Console.WriteLine("server: GET {0}: {1}", context.Request.Url.AbsolutePath, found ? "sent" : "not found");
+                    context.Response.StatusCode = found ? 200 : 404;
+                    if (found)
+                    {
+                        context.Response.OutputStream.Write(File.ReadAllBytes(path));
+                    }
+                    context.Response.Close();
+                }
+            });
         }
 
         static void publish(string topic, string copernicoTopic, object content, string syncCode)

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading.Tasks;
 using Java.IO;
 using Torvotor.App.Android.Helpers;
@@ -67,16 +68,18 @@ namespace Torvotor.App.Android.Adapters
         }
 
         /// <summary>
-        /// Copies the file from the place the server's Url names (a file URI or path) into the
-        /// media folder. A failure is logged and leaves the item online.
+        /// Downloads the file from the server's Url into the media folder. A failure is logged and
+        /// leaves the item online.
         /// </summary>
         public async Task DownloadMedia()
         {
             try
             {
-                Uri uri;
-                string source = Uri.TryCreate(Entity.Url, UriKind.Absolute, out uri) && uri.IsFile ? uri.LocalPath : Entity.Url;
-                await Task.Run(() => System.IO.File.Copy(source, File.Path, true));
+                using (WebResponse response = await WebRequest.Create(Entity.Url).GetResponseAsync())
+                using (System.IO.Stream stream = response.GetResponseStream(), file = System.IO.File.Create(File.Path))
+                {
+                    await stream.CopyToAsync(file);
+                }
             }
             catch (Exception e)
             {

@@ -180,17 +180,33 @@ namespace Torvotor.App.Android.Helpers
         }
 
         /// <summary>
-        /// The straight route from origin to the point, driven at 50 km/h.
+        /// The route from origin to the point as the directions service at the setting
+        /// directions.url gives it: the leg's duration and the overview polyline's points. Without
+        /// an answer the time stays null.
         /// </summary>
-        public static Task<RouteInfo> GetRouteInfo(LatLng origin, double latitude, double longitude)
+        public static async Task<RouteInfo> GetRouteInfo(LatLng origin, double latitude, double longitude)
         {
-            var results = new float[1];
-            Location.DistanceBetween(origin.Latitude, origin.Longitude, latitude, longitude, results);
-            return Task.FromResult(new RouteInfo
+            var routeInfo = new RouteInfo { RouteSegments = new List<LatLng>() };
+            var url = string.Format(CultureInfo.InvariantCulture, "{0}?origin={1},{2}&destination={3},{4}&mode=driving&sensor=false",
+                Torvotor.Core.Service.Impl.AppSettingsService.Instance.GetSafeSetting("directions.url", string.Empty), origin.Latitude, origin.Longitude, latitude, longitude);
+            try
             {
-                RouteTimeSpan = TimeSpan.FromSeconds(results[0] / (50 / 3.6)),
-                RouteSegments = new List<LatLng> { origin, new LatLng(latitude, longitude) }
-            });
+                string response;
+                using (WebResponse wr = await WebRequest.Create(url).GetResponseAsync())
+                using (StreamReader streamReader = new StreamReader(wr.GetResponseStream(), Encoding.UTF8))
+                {
+                    response = streamReader.ReadToEnd();
+                }
+                var route = new JSONObject(response).GetJSONArray("routes").GetJSONObject(0);
+                var duration = route.GetJSONArray("legs").GetJSONObject(0).GetJSONObject("duration");
+                routeInfo.RouteSegments = PolyUtil.Decode(route.GetJSONObject("overview_polyline").GetString("points"));
+                routeInfo.RouteTimeSpan = TimeSpan.FromSeconds(int.Parse(duration.GetString("value")));
+            }
+            catch (Exception e)
+            {
+                ApplicationLogging.LogWarning("MapHelper :: Error getting the route from the directions service: ", e);
+            }
+            return routeInfo;
         }
 
         public static async Task<MapRouteInfo> getMapRouteInfo(double lat1, double lng1, string destinationAddress)

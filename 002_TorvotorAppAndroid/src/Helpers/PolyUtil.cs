@@ -23,6 +23,39 @@ namespace Torvotor.App.Android.Helpers
         }
 
         /// <summary>
+        /// The points of an encoded polyline (a directions route's overview_polyline).
+        /// </summary>
+        public static List<LatLng> Decode(string encodedPath)
+        {
+            var path = new List<LatLng>();
+            int index = 0;
+            long lat = 0, lng = 0;
+            while (index < encodedPath.Length)
+            {
+                lat += next(encodedPath, ref index);
+                lng += next(encodedPath, ref index);
+                path.Add(new LatLng(lat * 1e-5, lng * 1e-5));
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// The next coordinate change of the polyline, in 1e-5 degrees.
+        /// </summary>
+        private static long next(string encodedPath, ref int index)
+        {
+            long result = 0;
+            int shift = 0, b;
+            do
+            {
+                b = encodedPath[index++] - 63;
+                result |= (long)(b & 0x1f) << shift;
+                shift += 5;
+            } while (b >= 0x20);
+            return (result & 1) != 0 ? ~(result >> 1) : result >> 1;
+        }
+
+        /// <summary>
         /// Metres from p to the segment a-b, on the plane that touches the earth at p (exact enough
         /// for the lengths of a route).
         /// </summary>

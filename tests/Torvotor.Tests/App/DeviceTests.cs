@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace Torvotor.Tests.App
@@ -38,10 +41,24 @@ namespace Torvotor.Tests.App
             start.Environment["TORVOTOR_SERVER"] = folder;
             using (Process device = Process.Start(start))
             {
-                device.StandardInput.Write(actions + "quit\n");
-                string screens = device.StandardOutput.ReadToEnd();
+                StringBuilder screens = new StringBuilder();
+                device.OutputDataReceived += (sender, e) => { lock (screens) { screens.AppendLine(e.Data); Monitor.PulseAll(screens); } };
+                device.BeginOutputReadLine();
+                foreach (string action in (actions + "quit").Split('\n'))
+                {
+                    // "~text": the user waits until the device has printed the text (an answer from the web comes late).
+                    lock (screens)
+                    {
+                        while (action.StartsWith("~") && !screens.ToString().Contains(action.Substring(1)) && Monitor.Wait(screens, 30000)) { }
+                    }
+                    if (!action.StartsWith("~"))
+                    {
+                        device.StandardInput.WriteLine(action);
+                    }
+                }
                 Assert.True(device.WaitForExit(60000));
-                return screens;
+                device.WaitForExit();
+                return screens.ToString();
             }
         }
 
@@ -68,16 +85,34 @@ namespace Torvotor.Tests.App
             Assert.Contains("#siteTextView \"Central pumping station\"", scheduled);
             Assert.Contains("#distanceTextView \"230m\"", after(screens, "item list 1"));
             Assert.Contains("#siteTextView \"North office\"", after(screens, "item list 2"));
+            Assert.Contains("marker (48.1335, 17.113) South depot", after(screens, "item list 2"));
         }
 
         [Fact]
-        public void SiteInstallationsOpenTheirMultimedia()
+        public void PastOrderShowsItsDisplacementOnTheDirectionsRoute()
         {
-            string screens = run(login + "item list 2\nitem list_sites 0\ntap installationMultimediaButton\n");
+            string data = Path.Combine(folder, "data.json");
+            File.WriteAllText(data, File.ReadAllText(data).Replace("\"PLANNED_TIME\": \"2026-12-14 09:00:00\"", "\"PLANNED_TIME\": \""
+                + DateTime.UtcNow.ToString("yyyy-MM-dd") + " 00:00:00\", \"LOCATION_LATITUDE\": \"48.1486\", \"LOCATION_LONGITUDE\": \"17.1077\""));
+            string screens = run(login + "geo 48.15 17.11\n~directions: route\nscreen\n");
+            Assert.Contains("directions: route 48.15,17.11 -> 48.1486,17.1077", screens);
+            // Its destination address lies at the route's end, so the displacement is zero.
+            Assert.Contains("#displacementTextView \"+00:00\"", after(screens, "screen"));
+        }
+
+        [Fact]
+        public void SiteInstallationsOpenTheirMultimediaAndDownloadADocument()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "media"));
+            File.WriteAllText(Path.Combine(folder, "media", "manual.txt"), "Pump manual " + Guid.NewGuid());
+            string screens = run(login + "item list 2\nitem list_sites 0\ntap installationMultimediaButton\nitem MultimediaListView 0\n~server: GET\nscreen\n");
             Assert.Contains("#installationCaptionTextView \"Boiler B-2\"", after(screens, "item list_sites 0"));
             string media = after(screens, "tap installationMultimediaButton");
             Assert.Contains("#CountOfDocumentsLabel \"1\"", media);
             Assert.Contains("#MultimediaItem_txtFileName \"manual.txt\"", media);
+            Assert.Contains("server: GET /media/manual.txt: sent", screens);
+            string downloaded = Directory.GetFiles(Path.Combine(folder, "device"), "manual.txt", SearchOption.AllDirectories).Single();
+            Assert.Equal(File.ReadAllText(Path.Combine(folder, "media", "manual.txt")), File.ReadAllText(downloaded));
         }
 
         [Fact]
