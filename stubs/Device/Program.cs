@@ -240,6 +240,7 @@ static class Device
 				if (t.Text.Length == 0 && !string.IsNullOrEmpty(t.Hint)) s.Append(" (hint: ").Append(t.Hint).Append(')');
 				if (!string.IsNullOrEmpty(t.Error)) s.Append(" (error: ").Append(t.Error).Append(')');
 			}
+			if (DeviceHost.JavaObject(v) is object java) s.Append(" (").Append(java).Append(')');
 			if (v is DatePicker d) s.Append($" {d.Year:0000}-{d.Month + 1:00}-{d.DayOfMonth:00}");
 			if (v is Spinner sp && sp.Adapter != null)
 				s.Append($" \"{sp.SelectedItem}\" of [" + string.Join("|", Enumerable.Range(0, sp.Adapter.Count).Select(i => sp.Adapter.GetItem(i)?.ToString())) + "]");

@@ -46,6 +46,8 @@ namespace Android.Runtime
 			return Android.Content.Res.Resources.IdOf("Id", "android:" + char.ToUpperInvariant(bare[0]) + bare.Substring(1));
 		}
 		public static string NameOfId(int id) => Android.Content.Res.Resources.NameOf("Id", id);
+		// The Java object behind a view whose Java class has a managed stand-in (what it shows), else null.
+		public static object JavaObject(Android.Views.View view) => Android.Runtime.JNIEnv.Target(view.Handle);
 
 		// The user picks an item of the options menu (or the action bar's home/up button, "android:home").
 		public static bool SelectMenuItem(int id)

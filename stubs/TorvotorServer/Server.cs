@@ -1,13 +1,17 @@
 // Stand-in for the Torvotor back-end server, a server that commands other machines and is not
 // rebuilt. It keeps its rows in data.json in its folder (a user can edit them), answers a device's
 // sync request with those rows as model updates, prints and keeps in received/ what devices send,
-// and on command pushes a work order or a call to a worker's device. It talks over the same
-// in-process broker as the app.
+// and on command pushes a work order or a call to a worker's device. It plays the other workers'
+// phones in calls: over the app's signalling (the session's topic) their IceLink conferences join
+// a call they place or answer, and leave it on a hang-up. It talks over the same in-process broker
+// as the app.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using FM.IceLink;
+using FM.IceLink.WebRTC;
 using Torvotor.Copernico;
 using Torvotor.Copernico.Message;
 using Torvotor.Copernico.Message.Impl;
@@ -24,6 +28,16 @@ namespace TorvotorServer
             public List<ModelUpdate> Rows { get; set; }
         }
 
+        /// <summary>
+        /// A worker's phone in a call.
+        /// </summary>
+        class Phone
+        {
+            public string SessionId;
+            public Conference Conference;
+            public IDisposable Signalling;
+        }
+
         class SyncRequest
         {
             public string Login { get; set; }
@@ -33,6 +47,7 @@ namespace TorvotorServer
 
         readonly string folder;
         readonly List<IDisposable> subscriptions = new List<IDisposable>();
+        readonly Dictionary<string, Phone> phones = new Dictionary<string, Phone>();
         int received;
 
         public Server(string folder)
@@ -58,6 +73,8 @@ namespace TorvotorServer
             string topic = "torvotor.server." + data.Tenant;
             subscriptions.Add(MessageManager.Instance.Subscribe(topic, onMessage));
             Console.WriteLine("server: listening on " + topic);
+
+            answerCalls();
         }
 
         public void Stop()
@@ -69,7 +86,8 @@ namespace TorvotorServer
         /// <summary>
         /// "assign &lt;work order BizId&gt;": sends the order and its route rows to the workers the
         /// routes name. "call &lt;caller worker id&gt; &lt;called worker id&gt;": a call request from
-        /// one worker to another; what reaches the caller afterwards (a hang-up) is printed.
+        /// one worker to another, whose phone joins the call at once; what reaches the caller afterwards
+        /// (a hang-up) is printed. "hangup &lt;worker id&gt;": that worker's phone leaves its call.
         /// </summary>
         public void Command(string[] args)
         {
@@ -98,15 +116,23 @@ namespace TorvotorServer
                     return;
                 }
                 string sessionId = new Random().Next(1000000).ToString("D6");
+                join(args[1], sessionId);
                 subscriptions.Add(MessageManager.Instance.Subscribe(userTopic(args[1]), message =>
                     Console.WriteLine("server: worker {0} got {1}: '{2}'", args[1], message.Properties["CopernicoTopic"], ((TextCEMessage)message).Text)));
                 publish(userTopic(args[2]), "conference", new { SessionId = sessionId, WorkerId = long.Parse(args[1]),
                     WorkerName = value(caller, "NAME") + " " + value(caller, "SURE_NAME") }, null);
                 Console.WriteLine("server: call {0} from worker {1} to worker {2}", sessionId, args[1], args[2]);
             }
+            else if (args.Length == 2 && args[0] == "hangup")
+            {
+                if (!hangup(args[1]))
+                {
+                    Console.WriteLine("server: worker {0}'s phone is in no call", args[1]);
+                }
+            }
             else
             {
-                Console.WriteLine("server: commands: assign <work order BizId>, call <caller worker id> <called worker id>");
+                Console.WriteLine("server: commands: assign <work order BizId>, call <caller worker id> <called worker id>, hangup <worker id>");
             }
         }
 
@@ -136,6 +162,94 @@ namespace TorvotorServer
             SynchronizeResponseCode code = known ? SynchronizeResponseCode.CompletedSuccessfully : SynchronizeResponseCode.UnableAuthenticateUser;
             publish(request.ReplyTo, "sync", known ? rows : new List<ModelUpdate>(), code.ToString());
             Console.WriteLine("server: sync for {0}: {1}, {2} rows", request.Login, code, known ? rows.Count : 0);
+        }
+
+        /// <summary>
+        /// Each worker's phone answers a call request sent to it by joining the call, unless one
+        /// of these phones is in that call already (a call that the server placed).
+        /// </summary>
+        void answerCalls()
+        {
+            foreach (string workerId in data.Rows.Where(row => row.Table == "WORKER").Select(row => value(row, "UNIQUE_ID")))
+            {
+                subscriptions.Add(MessageManager.Instance.Subscribe(userTopic(workerId), message =>
+                {
+                    if (!(message is JsonCEMessage) || message.Properties["CopernicoTopic"] != "conference")
+                    {
+                        return;
+                    }
+                    string sessionId = JsonDocument.Parse(((JsonCEMessage)message).Text).RootElement.GetProperty("SessionId").GetString();
+                    lock (phones)
+                    {
+                        if (phones.Values.Any(phone => phone.SessionId == sessionId))
+                        {
+                            return;
+                        }
+                    }
+                    join(workerId, sessionId);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// The worker's phone joins the call as the app does: it publishes its conference's
+        /// candidate on the session's topic and links to each conference that publishes there later.
+        /// When the other phone leaves, so does this one.
+        /// </summary>
+        void join(string workerId, string sessionId)
+        {
+            hangup(workerId);
+            string topic = string.Format("torvotor.conference.{0}.{1}", data.Tenant, sessionId);
+            Conference conference = new Conference(new LocalMediaStream());
+            conference.OnLinkUp += peer => Console.WriteLine("server: worker {0}'s phone is linked in call {1}", workerId, sessionId);
+            conference.OnLinkDown += peer =>
+            {
+                lock (phones)
+                {
+                    Phone phone;
+                    if (!phones.TryGetValue(workerId, out phone) || phone.Conference != conference)
+                    {
+                        return;
+                    }
+                }
+                Console.WriteLine("server: worker {0}'s phone sees the other phone leave call {1}", workerId, sessionId);
+                hangup(workerId);
+            };
+            IDisposable signalling = MessageManager.Instance.Subscribe(topic, message =>
+            {
+                string candidate = ((TextCEMessage)message).Text;
+                if (candidate != conference.Candidate)
+                {
+                    conference.Link(candidate);
+                }
+            });
+            lock (phones)
+            {
+                phones[workerId] = new Phone { SessionId = sessionId, Conference = conference, Signalling = signalling };
+            }
+            Console.WriteLine("server: worker {0}'s phone joins call {1}", workerId, sessionId);
+            TextCEMessage candidateMessage = new TextCEMessage();
+            candidateMessage.Text = conference.Candidate;
+            candidateMessage.Properties["CopernicoTopic"] = "conference";
+            candidateMessage.Properties["CopernicoMessageType"] = "TEXT";
+            MessageManager.Instance.Publish(candidateMessage, topic);
+        }
+
+        bool hangup(string workerId)
+        {
+            Phone phone;
+            lock (phones)
+            {
+                if (!phones.TryGetValue(workerId, out phone))
+                {
+                    return false;
+                }
+                phones.Remove(workerId);
+            }
+            phone.Signalling.Dispose();
+            Console.WriteLine("server: worker {0}'s phone leaves call {1}", workerId, phone.SessionId);
+            phone.Conference.Leave();
+            return true;
         }
 
         static void publish(string topic, string copernicoTopic, object content, string syncCode)

@@ -113,6 +113,16 @@ namespace Torvotor.Tests.App
         }
 
         [Fact]
+        public void CalledWorkersPhoneJoinsAndItsHangUpEndsTheCall()
+        {
+            string screens = run(login + "tap optionConference\nitem workersListView 0\nserver hangup 2\n");
+            string call = after(screens, "item workersListView 0");
+            Assert.Contains("server: worker 2's phone is linked", call);
+            Assert.Contains("AndroidOpenGLView (scale Contain, frame 640x480, 1 drawn)", call);
+            Assert.Contains("== MainMenuActivity", after(screens, "server hangup 2"));
+        }
+
+        [Fact]
         public void ProfileEditIsSaved()
         {
             string screens = run(login + "menu menu_profile\ntap actionbar_button\ntype username Janko\ntap actionbar_button\nscreen\n");
