@@ -1,8 +1,11 @@
 // Stand-in for the Apache NMS client library (Apache.NMS), which is not served here: a small
-// in-process topic broker, one per address (host:port): a message sent to a topic reaches each
-// consumer of that topic at the same address, at once and on the sender's thread.
+// in-process topic broker, one per address (host:port) of this machine: a message sent to a topic
+// reaches each consumer of that topic at the same address, at once and on the sender's thread.
+// Another host has no broker here, so it refuses the connection.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 
 namespace Apache.NMS
 {
@@ -78,6 +81,19 @@ namespace Apache.NMS
 
         public IConnection CreateConnection()
         {
+            IPAddress[] hostAddresses;
+            try
+            {
+                hostAddresses = Dns.GetHostAddresses(address.Substring(0, address.LastIndexOf(':')).Trim('[', ']'));
+            }
+            catch (SocketException)
+            {
+                hostAddresses = new IPAddress[0];
+            }
+            if (!Array.Exists(hostAddresses, IPAddress.IsLoopback))
+            {
+                throw new NMSException("Connection refused: " + address);
+            }
             return new Connection { Address = address };
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Torvotor back-end server, a server that commands other machines and is not
 // rebuilt. It keeps its rows in data.json in its folder (a user can edit them), answers a device's
 // sync request with those rows as model updates, prints and keeps in received/ what devices send,
+// applies to its rows what changes them (a worker's columns, a finished order),
 // and on command pushes a work order, a call or a text message to a worker's device. It plays the
 // other workers' phones in calls: over the app's signalling (the session's topic) their IceLink
 // conferences join a call they place or answer, and leave it on a hang-up. It listens on the
@@ -160,6 +161,42 @@ namespace TorvotorServer
             if (topic == "sync")
             {
                 synchronize(JsonSerializer.Deserialize<SyncRequest>(text));
+            }
+            else if (topic == "worker.update" || topic == "workorder.finished")
+            {
+                apply(topic, JsonDocument.Parse(text).RootElement);
+            }
+        }
+
+        /// <summary>
+        /// Applies to its rows, in data.json, what changes them: a worker's columns (profile,
+        /// password, block), or a finished order's status.
+        /// </summary>
+        void apply(string topic, JsonElement content)
+        {
+            Data current = data;
+            ModelUpdate row;
+            if (topic == "worker.update")
+            {
+                row = current.Rows.FirstOrDefault(r => r.Table == "WORKER" && value(r, "BIZ_ID") == content.GetProperty("BIZ_ID").GetString());
+                foreach (JsonProperty column in row == null ? Enumerable.Empty<JsonProperty>() : content.EnumerateObject())
+                {
+                    row.Values[column.Name] = column.Value.GetString();
+                }
+            }
+            else
+            {
+                row = current.Rows.FirstOrDefault(r => r.Table == "WORK_ORDER" && value(r, "BIZ_ID") == content.GetProperty("OrderKey").GetString());
+                if (row != null)
+                {
+                    row.Values["STATUS"] = "FINISHED";
+                }
+            }
+            if (row != null)
+            {
+                File.WriteAllText(Path.Combine(folder, "data.json"), JsonSerializer.Serialize(current,
+                    new JsonSerializerOptions { WriteIndented = true, IndentSize = 1, DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingDefault, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+                Console.WriteLine("server: {0} {1} updated", row.Table, value(row, "BIZ_ID"));
             }
         }
 

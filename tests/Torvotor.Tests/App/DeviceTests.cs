@@ -121,12 +121,14 @@ namespace Torvotor.Tests.App
         public void WizardFinishesTheOrderAtTheServer()
         {
             string screens = run(login + "item listViewWorkOrders 4\ntap startWorkOrderButton\nnfc 04A1B2C3\ntap nextStepButton\ntap nextStepButton\n" +
-                "tap nextStepButton\ntype dataInputTextValue 7\ntap nextStepButton\ntap nextStepButton\ntap takeOrder_pictureButton\ncamera\ntap nextStepButton\n");
+                "tap nextStepButton\ntype dataInputTextValue 7\ntap nextStepButton\ntap nextStepButton\ntap takeOrder_pictureButton\ncamera\ntap nextStepButton\n" +
+                "tap workOrderListingSwipeRefreshLayout\n~sync for jan\nscreen\n");
             string finished = screens.Substring(screens.IndexOf("> camera", StringComparison.Ordinal));
             Assert.Contains("server: received workorder.finished: {\"OrderKey\":\"WO3\"", finished);
             Assert.Contains("\"DataInput\":{\"TD1\":7", finished);
             Assert.Contains("#materialGroupCaption \"Seals\"", screens);
             Assert.DoesNotContain("North office", finished.Substring(finished.IndexOf("MainMenuActivity", StringComparison.Ordinal)));
+            Assert.DoesNotContain("North office", after(screens, "screen"));
         }
 
         [Fact]
@@ -194,10 +196,14 @@ namespace Torvotor.Tests.App
         }
 
         [Fact]
-        public void ProfileEditIsSaved()
+        public void WorkerChangesReachTheServerAndComeBackOnANewPhone()
         {
-            string screens = run(login + "menu menu_profile\ntap actionbar_button\ntype username Janko\ntap actionbar_button\nscreen\n");
-            Assert.Contains("#viewUsername \"Janko Novak\"", after(screens, "screen"));
+            run(login + "menu menu_profile\ntap actionbar_button\ntype username Janko\ntype userCurrentPassword secret\ntype userNewPassword newpw\n" +
+                "type userConfirmPassword newpw\ntap actionbar_button\nback\ntap blockWorkerButton\ndialog OK\n");
+            Directory.Delete(Path.Combine(folder, "device"), true);
+            string screens = run(login.Replace("secret", "newpw") + "tap blockWorkerButton\nmenu menu_profile\n");
+            Assert.Contains("\"Unblock\"", after(screens, "tap blockWorkerButton"));
+            Assert.Contains("#viewUsername \"Janko Novak\"", after(screens, "menu menu_profile"));
         }
     }
 }

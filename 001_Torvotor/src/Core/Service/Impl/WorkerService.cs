@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using Torvotor.Core.DataAccess;
 using Torvotor.Core.DataAccess.Dao.Impl;
@@ -36,7 +37,8 @@ namespace Torvotor.Core.Service.Impl
         }
 
         /// <summary>
-        /// Stores the worker's profile, password and block.
+        /// Stores the worker's profile, password and block, and sends them to the server as the
+        /// columns of its worker row.
         /// </summary>
         public void UpdateWorker(Worker worker)
         {
@@ -44,6 +46,12 @@ namespace Torvotor.Core.Service.Impl
             {
                 WorkerDao.Instance.Update(worker, connection);
             }
+            ServerChannel.Send("worker.update", new Dictionary<string, string>
+            {
+                { "BIZ_ID", worker.BizId }, { "PASSWORD", worker.Password }, { "NAME", worker.Name }, { "SURE_NAME", worker.SureName },
+                { "EMAIL", worker.Email }, { "CULTURE_CODE", worker.CultureCode }, { "BLOCKED_REASON", worker.BlockedReason },
+                { "BLOCKED_UNTIL", worker.BlockedUntil.HasValue ? worker.BlockedUntil.Value.ToString(WorkerDao.TimeFormat, CultureInfo.InvariantCulture) : null }
+            });
         }
 
         /// <summary>

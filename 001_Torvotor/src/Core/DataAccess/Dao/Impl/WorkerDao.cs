@@ -13,7 +13,7 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
 {
     internal class WorkerDao : IWorkerDao
     {
-        private const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
+        internal const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 
         private static readonly WorkerDao instance = new WorkerDao();
 
