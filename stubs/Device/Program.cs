@@ -26,6 +26,10 @@ static class Device
 		["longitem"] = (a, rest) => Item(List(a[0]), int.Parse(a[1]), true),
 		["menu"] = (a, rest) => { if (!DeviceHost.SelectMenuItem(DeviceHost.IdOf(a[0]))) Say($"no menu item {a[0]}"); },
 		["dialog"] = (a, rest) => Answer(rest),
+		["date"] = (a, rest) => DeviceHost.SetDate(Roots().SelectMany(Visible).OfType<DatePicker>().FirstOrDefault() ?? throw new DeviceError("no date picker on the screen"),
+			DateTime.ParseExact(a[0], "yyyy-MM-dd", CultureInfo.InvariantCulture)),
+		["action"] = (a, rest) => { var field = View(a[0]) as TextView ?? throw new DeviceError("it is not a text field"); field.OnEditorAction(field.ImeOptions); },
+		["doubletap"] = (a, rest) => DeviceHost.DoubleTap(View(a[0])),
 		["back"] = (a, rest) => DeviceHost.Back(),
 		["geo"] = (a, rest) => DeviceHost.SetLocation(Num(a[0]), Num(a[1])),
 		["nfc"] = (a, rest) => { if (!DeviceHost.TouchNfcTag(rest)) Say("no app is reading NFC tags now"); },
@@ -125,8 +129,8 @@ static class Device
 		if (dialog != null) { yield return dialog.Window.DecorView; yield break; }
 		var activity = DeviceHost.CurrentActivity;
 		if (activity == null) yield break;
-		yield return activity.Window.DecorView;
 		if (DeviceHost.ActionBarNavigation != null) yield return DeviceHost.ActionBarNavigation;
+		yield return activity.Window.DecorView;
 		var menu = DeviceHost.OptionsMenu;
 		for (int i = 0; menu != null && i < menu.Size(); i++)
 			if (menu.GetItem(i).IsVisible && menu.GetItem(i).ActionView != null) yield return menu.GetItem(i).ActionView;
@@ -141,12 +145,17 @@ static class Device
 				foreach (var c in Visible(g.GetChildAt(i))) yield return c;
 	}
 
+	// A view by its id name; "<id>:<n>" is the n-th visible view with that id (from 0, in the order printed).
 	static View View(string name)
 	{
+		int colon = name.LastIndexOf(':'), n = 0;
+		if (colon > 0 && int.TryParse(name.Substring(colon + 1), out n)) name = name.Substring(0, colon);
 		int id = DeviceHost.IdOf(name);
 		if (id == 0) throw new DeviceError($"no id {name} in Resource.Id");
-		return Roots().SelectMany(Visible).FirstOrDefault(v => v.Id == id)
-			?? throw new DeviceError(Roots().Any(r => r.FindViewById(id) != null) ? $"{name} is not visible" : $"no view {name} on the screen");
+		var views = Roots().SelectMany(Visible).Where(v => v.Id == id).ToList();
+		if (views.Count == 0) throw new DeviceError(Roots().Any(r => r.FindViewById(id) != null) ? $"{name} is not visible" : $"no view {name} on the screen");
+		if (n < 0 || n >= views.Count) throw new DeviceError($"no view {name}:{n}: the screen shows {views.Count}");
+		return views[n];
 	}
 
 	static AdapterView List(string name) => View(name) as AdapterView ?? throw new DeviceError($"{name} is not a list");
@@ -173,12 +182,12 @@ static class Device
 		edit.Text = text;
 	}
 
-	// A dialog button by its text or index (a list's row by its index or text when the dialog is a list).
+	// A dialog button by its text or index (a list's row by its index or text when the dialog is a list; a spinner's choice is `item`).
 	static void Answer(string answer)
 	{
 		var dialog = DeviceHost.CurrentDialog ?? throw new DeviceError("no dialog is showing");
 		var views = Visible(dialog.Window.DecorView).ToList();
-		var list = views.OfType<AdapterView>().FirstOrDefault();
+		var list = views.OfType<AdapterView>().FirstOrDefault(a => !(a is Spinner));
 		var buttons = views.OfType<Button>().Where(b => !(b is CompoundButton)).ToList();
 		if (int.TryParse(answer, out int index))
 		{

@@ -24,7 +24,13 @@ namespace Android.Views
 
 	public interface IViewParent : IJavaObject { }
 
-	public class MotionEvent : Java.Lang.Object { }
+	// A touch: the finger goes down or up at a time (milliseconds).
+	public class MotionEvent : Java.Lang.Object
+	{
+		internal MotionEvent(bool up, long eventTime) { Up = up; EventTime = eventTime; }
+		internal bool Up { get; }
+		internal long EventTime { get; }
+	}
 	public class KeyEvent : Java.Lang.Object { }
 
 	public class View : Java.Lang.Object
@@ -158,10 +164,20 @@ namespace Android.Views
 		}
 	}
 
+	// A down soon after the last up is a double tap, which the listener hears of.
 	public class GestureDetector : Java.Lang.Object
 	{
-		public GestureDetector(Context context, IOnGestureListener listener) { }
-		public bool OnTouchEvent(MotionEvent e) => false;
+		const long DoubleTapTimeout = 300;
+		readonly IOnGestureListener listener;
+		MotionEvent lastUp;
+		public GestureDetector(Context context, IOnGestureListener listener) { this.listener = listener; }
+		public bool OnTouchEvent(MotionEvent e)
+		{
+			if (e.Up) { lastUp = e; return false; }
+			bool doubleTap = lastUp != null && e.EventTime - lastUp.EventTime <= DoubleTapTimeout;
+			lastUp = null;
+			return doubleTap && listener is SimpleOnGestureListener s && s.OnDoubleTap(e);
+		}
 		public interface IOnGestureListener : IJavaObject { }
 		public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
 		{
@@ -324,7 +340,7 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-	public enum ImeAction { Go = 2, Next = 5 }
+	public enum ImeAction { Go = 2, Next = 5, Done = 6 }
 	[Flags] public enum HideSoftInputFlags { }
 
 	public class InputMethodManager : Java.Lang.Object

@@ -116,8 +116,9 @@ namespace Android.Widget
 		}
 		public string Hint { get; set; }
 		public string Error { get; set; }
+		// The keyboard's action key: the one that imeOptions names (actionGo, actionNext), else Done.
+		public ImeAction ImeOptions { get; set; } = ImeAction.Done;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
-		// The device's keyboard has no action key (Go, Next): EditorAction and the editor listener are kept, never raised.
 		public event EventHandler<EditorActionEventArgs> EditorAction;
 
 		public int Length() => text.Length;
@@ -125,11 +126,19 @@ namespace Android.Widget
 		public void SetTextAppearance(Context context, int resId) { }
 		public void SetOnEditorActionListener(IOnEditorActionListener l) => editorListener = l;
 
+		// The user pressed the action key: the editor listener hears of it, then EditorAction unless the listener handled it.
+		public virtual void OnEditorAction(ImeAction actionCode)
+		{
+			if (editorListener != null && editorListener.OnEditorAction(this, actionCode, null)) return;
+			EditorAction?.Invoke(this, new EditorActionEventArgs(actionCode));
+		}
+
 		internal override void Apply(XmlAttributes a)
 		{
 			base.Apply(a);
 			if (a.Text("text") is string t) text = t;
 			Hint = a.Text("hint");
+			if (Enum.TryParse(a["imeOptions"]?.Replace("action", ""), true, out ImeAction action)) ImeOptions = action;
 		}
 
 		public interface IOnEditorActionListener : IJavaObject
@@ -139,6 +148,7 @@ namespace Android.Widget
 
 		public class EditorActionEventArgs : EventArgs
 		{
+			internal EditorActionEventArgs(ImeAction actionId) { ActionId = actionId; }
 			public ImeAction ActionId { get; }
 		}
 	}

@@ -62,6 +62,21 @@ namespace Android.Runtime
 		// The user taps (or long-taps) the row at a position of a list, or picks it in a spinner.
 		public static void TapItem(Android.Widget.AdapterView list, int position, bool longTap) => list.Tap(position, longTap);
 
+		// The user sets a date picker's date (its month counts from 0, as Android's does).
+		public static void SetDate(Android.Widget.DatePicker picker, DateTime date) => picker.UpdateDate(date.Year, date.Month - 1, date.Day);
+
+		// The user taps a view twice quickly: each touch goes to the view, then its parents, then the activity, until one takes it.
+		public static void DoubleTap(Android.Views.View view)
+		{
+			long time = System.Environment.TickCount64;
+			foreach (var e in new[] { false, true, false, true }.Select((up, i) => new Android.Views.MotionEvent(up, time + 50 * i)))
+			{
+				var target = view;
+				while (target != null && !target.OnTouchEvent(e)) target = target.Parent as Android.Views.View;
+				if (target == null) CurrentActivity?.OnTouchEvent(e);
+			}
+		}
+
 		internal static void Print(string line) { lock (Out) Out.WriteLine(line); }
 
 		// Starts the app: the calling thread becomes its main (UI) thread; the Application subclass is created and its OnCreate run.
@@ -197,15 +212,31 @@ namespace Android.Runtime
 
 		static void External(Activity caller, Intent intent, int requestCode)
 		{
-			var output = intent.Extras?.Get(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
-			if (intent.Action == Android.Provider.MediaStore.ActionImageCapture && caller != null && requestCode >= 0)
+			bool answered = caller != null && requestCode >= 0;
+			var chosen = intent.Action == Intent.ActionChooser ? intent.Extras?.Get("android.intent.extra.INTENT") as Intent : intent;
+			if (answered && chosen?.Action == Android.Provider.MediaStore.ActionImageCapture)
 			{
-				camera = (caller, requestCode, output);
+				camera = (caller, requestCode, chosen.Extras?.Get(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri);
 				Print("device: the camera is open (`camera` takes a picture, `back` cancels)");
 				return;
 			}
+			// The gallery: the picture that the user's camera takes, saved in the pictures folder, stands for the one picked.
+			if (answered && chosen?.Action == Intent.ActionGetContent && chosen.Type?.StartsWith("image/") == true)
+			{
+				var picked = new Java.IO.File(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "DCIM", $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}.jpg"));
+				camera = (caller, requestCode, Android.Net.Uri.FromFile(picked));
+				Print("device: the gallery is open (`camera` takes the picture that is picked, `back` cancels)");
+				return;
+			}
+			// The crop app answers OK with the picture it was given, uncropped.
+			if (answered && intent.Action == "com.android.camera.action.CROP" && intent.Data != null)
+			{
+				Print("device: the crop app gives back " + intent.Data + " uncropped");
+				caller.DeliverResult(requestCode, Result.Ok, new Intent().SetData(intent.Data));
+				return;
+			}
 			Print("device: intent for another app: " + intent);
-			if (caller != null && requestCode >= 0) caller.DeliverResult(requestCode, Result.Canceled, null);
+			if (answered) caller.DeliverResult(requestCode, Result.Canceled, null);
 		}
 
 		internal static bool CancelCamera()

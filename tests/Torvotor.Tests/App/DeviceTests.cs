@@ -77,7 +77,7 @@ namespace Torvotor.Tests.App
         [Fact]
         public void LoginShowsTheThreeWorkOrderPages()
         {
-            string screens = run("type companyEditText acme\ntap btnEnter\ntype loginEditText jan\ntype passwordEditText wrong\ntap btnLogin\n" +
+            string screens = run("type companyEditText acme\naction companyEditText\ntype loginEditText jan\ntype passwordEditText wrong\ntap btnLogin\n" +
                 "type passwordEditText secret\ntap btnLogin\ngeo 48.15 17.11\nitem list 1\nitem list 2\n");
             Assert.Contains("toast: Wrong login or password.", after(screens, "tap btnLogin"), StringComparison.Ordinal);
             string scheduled = after(screens, "geo");
@@ -120,11 +120,22 @@ namespace Torvotor.Tests.App
         [Fact]
         public void WizardFinishesTheOrderAtTheServer()
         {
+            // A second text input, a date input, a second seal and a second group of materials.
+            string data = Path.Combine(folder, "data.json");
+            File.WriteAllText(data, File.ReadAllText(data).Replace("\"Rows\": [", "\"Rows\": [" +
+                "{\"Table\": \"WORK_ORDER_TASK_DATA\", \"Values\": {\"UNIQUE_ID\": \"3\", \"BIZ_ID\": \"TD3\", \"WORK_ORDER_TYPE_ID\": \"2\", \"CAPTION\": \"Serial\", \"TASK_DATA_TYPE\": \"String\"}}," +
+                "{\"Table\": \"WORK_ORDER_TASK_DATA\", \"Values\": {\"UNIQUE_ID\": \"4\", \"BIZ_ID\": \"TD4\", \"WORK_ORDER_TYPE_ID\": \"2\", \"CAPTION\": \"Next check\", \"TASK_DATA_TYPE\": \"Date\"}}," +
+                "{\"Table\": \"ASSET_TYPE\", \"Values\": {\"UNIQUE_ID\": \"3\", \"BIZ_ID\": \"AT3\", \"CAPTION\": \"Seal 60 mm\", \"GROUP_ASSET_TYPE_ID\": \"1\"}}," +
+                "{\"Table\": \"GROUP_ASSET_TYPE\", \"Values\": {\"UNIQUE_ID\": \"2\", \"CAPTION\": \"Valves\"}}," +
+                "{\"Table\": \"ASSET_TYPE\", \"Values\": {\"UNIQUE_ID\": \"2\", \"BIZ_ID\": \"AT2\", \"CAPTION\": \"Valve DN25\", \"GROUP_ASSET_TYPE_ID\": \"2\"}}," +
+                "{\"Table\": \"OPERATION_ASSET_AFFECTED\", \"Values\": {\"UNIQUE_ID\": \"2\", \"BIZ_ID\": \"OAA2\", \"OPERATION_ID\": \"2\", \"GROUP_ASSET_TYPE_ID\": \"2\"}},"));
             string screens = run(login + "item listViewWorkOrders 4\ntap startWorkOrderButton\nnfc 04A1B2C3\ntap nextStepButton\ntap nextStepButton\n" +
-                "tap nextStepButton\ntype dataInputTextValue 7\ntap nextStepButton\ntap nextStepButton\ntap takeOrder_pictureButton\ncamera\ntap nextStepButton\n");
+                "tap nextStepButton\ntype dataInputTextValue 7\ntype dataInputTextValue:1 SN-5\ntap dataInputDateButton\ndate 2027-03-20\ndialog OK\ntap nextStepButton\n" +
+                "tap materialGroupEditButton\ntype ConsumedValue:1 4\ntap acceptConsumedAssetsButton\ntap materialGroupEditButton:1\ntype ConsumedValue 2\ntap acceptConsumedAssetsButton\n" +
+                "tap nextStepButton\ntap takeOrder_pictureButton\ncamera\ntap nextStepButton\n");
             string finished = screens.Substring(screens.IndexOf("> camera", StringComparison.Ordinal));
             Assert.Contains("server: received workorder.finished: {\"OrderKey\":\"WO3\"", finished);
-            Assert.Contains("\"DataInput\":{\"TD1\":7", finished);
+            Assert.Contains("\"DataInput\":{\"TD1\":7,\"TD2\":false,\"TD3\":\"SN-5\",\"TD4\":\"2027-03-20\"},\"ConsumedAsset\":{\"AT3\":\"4\",\"AT2\":\"2\"}", finished);
             Assert.Contains("#materialGroupCaption \"Seals\"", screens);
             Assert.DoesNotContain("North office", finished.Substring(finished.IndexOf("MainMenuActivity", StringComparison.Ordinal)));
         }
@@ -186,11 +197,19 @@ namespace Torvotor.Tests.App
         [Fact]
         public void CalledWorkersPhoneJoinsAndItsHangUpEndsTheCall()
         {
-            string screens = run(login + "tap optionConference\nitem workersListView 0\nserver hangup 2\n");
+            string screens = run(login + "tap optionConference\nitem workersListView 0\ndoubletap mainRelativeLayout\nserver hangup 2\n");
             string call = after(screens, "item workersListView 0");
             Assert.Contains("server: worker 2's phone is linked", call);
             Assert.Contains("AndroidOpenGLView (scale Contain, frame 640x480, 1 drawn)", call);
+            Assert.Contains("\"local video: back camera\"", after(screens, "doubletap"));
             Assert.Contains("== MainMenuActivity", after(screens, "server hangup 2"));
+        }
+
+        [Fact]
+        public void ProfilePhotoFromTheGalleryReachesTheServer()
+        {
+            string screens = run(login + "menu menu_profile\ntap choiceUserPhoto\ntap btnSelectFromCollection\ncamera\n");
+            Assert.Contains("server: received worker.photo: {\"WorkerBizId\":\"W1\",\"Photo\":\"", after(screens, "camera"));
         }
 
         [Fact]
