@@ -274,7 +274,8 @@ namespace TorvotorServer
                     {
                         return;
                     }
-                    string sessionId = JsonDocument.Parse(((JsonCEMessage)message).Text).RootElement.GetProperty("SessionId").GetString();
+                    JsonElement request = JsonDocument.Parse(((JsonCEMessage)message).Text).RootElement;
+                    string sessionId = request.GetProperty("SessionId").GetString();
                     lock (phones)
                     {
                         if (phones.Values.Any(phone => phone.SessionId == sessionId))
@@ -282,6 +283,9 @@ namespace TorvotorServer
                             return;
                         }
                     }
+                    JsonElement photo;
+                    Console.WriteLine("server: worker {0}'s phone rings: {1}{2}", workerId, request.GetProperty("WorkerName").GetString(),
+                        request.TryGetProperty("WorkerPhoto", out photo) && photo.ValueKind == JsonValueKind.String ? ", with a photo" : "");
                     join(workerId, sessionId);
                 }));
             }

@@ -104,7 +104,6 @@ namespace Torvotor.App.Android.Adapters
 
             var group = WorkOrderGroups[groupPosition];
             view.FindViewById<TextView>(Resource.Id.groupDateTextView).Text = string.Format("{0:ddd, MMM dd, yyyy} ({1})", group.Date, group.Orders.Count);
-            view.FindViewById(Resource.Id.blockWorkerButton).Visibility = groupPosition == 0 ? ViewStates.Visible : ViewStates.Gone;
             return view;
         }
 

@@ -210,8 +210,9 @@ namespace Torvotor.Tests.App
         [Fact]
         public void ProfilePhotoFromTheGalleryReachesTheServer()
         {
-            string screens = run(login + "menu menu_profile\ntap choiceUserPhoto\ntap btnSelectFromCollection\ncamera\n");
+            string screens = run(login + "menu menu_profile\ntap choiceUserPhoto\ntap btnSelectFromCollection\ncamera\nback\ntap optionConference\nitem workersListView 0\n");
             Assert.Contains("server: received worker.photo: {\"WorkerBizId\":\"W1\",\"Photo\":\"", after(screens, "camera"));
+            Assert.Contains("server: worker 2's phone rings: Jan Novak, with a photo", after(screens, "item workersListView 0"));
         }
 
         [Fact]
