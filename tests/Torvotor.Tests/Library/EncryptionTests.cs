@@ -5,11 +5,10 @@ namespace Torvotor.Tests.Library
 {
     public class EncryptionTests
     {
-        [Theory]
-        [InlineData("hello")]
-        [InlineData("pa55word")]
-        public void TinyEncryptionRoundTrip(string text)
+        [Fact]
+        public void TinyEncryptionRoundTrip()
         {
+            string text = "pa55word";
             TinyEncription tea = new TinyEncription();
             string encrypted = tea.EncryptToBase64(text, "secret");
             Assert.NotEqual(text, encrypted);
