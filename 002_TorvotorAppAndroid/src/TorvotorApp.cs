@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Gms.Maps.Model;
+using Android.Preferences;
 using Android.Runtime;
 using Torvotor.App.Android.Activities;
 using Torvotor.App.Android.Activities.Common;
@@ -95,7 +96,7 @@ namespace Torvotor.App.Android
             DataBaseConnection.Path = Path.Combine(Path.GetDirectoryName(FilesDir.AbsolutePath), "torvotor.db");
             ApplicationLogging.LogFolder = ApplicationFileSystemHelper.ApplicationLogFolder.AbsolutePath;
             // The level chosen in Settings, which keeps it under logging.level.
-            ApplicationLogging.SetLogLevel(global::Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(this)
+            ApplicationLogging.SetLogLevel(PreferenceManager.GetDefaultSharedPreferences(this)
                 .GetString("logging.level", ApplicationLogging.GetLogLevel()));
             TorvotorProperties.TenantId = SharedPreferences.CompanyId;
             ApplicationLogging.LogInfo("TorvotorApp :: Started for {0}", TorvotorProperties.TenantId);
@@ -118,10 +119,7 @@ namespace Torvotor.App.Android
         /// </summary>
         public static void ListenForCalls()
         {
-            if (callSubscription != null)
-            {
-                callSubscription.Dispose();
-            }
+            StopListeningForCalls();
             try
             {
                 callSubscription = MessageManager.Instance.Subscribe(TorvotorProperties.UserTopic(AppContext.User.UniqueId), message =>
@@ -149,25 +147,41 @@ namespace Torvotor.App.Android
         }
 
         /// <summary>
+        /// Ends ListenForCalls' subscription: at log-out nothing more comes for that worker.
+        /// </summary>
+        public static void StopListeningForCalls()
+        {
+            if (callSubscription != null)
+            {
+                callSubscription.Dispose();
+                callSubscription = null;
+            }
+        }
+
+        /// <summary>
         /// Tells the worker of the orders the server assigned or changed, with how many are
         /// scheduled (to acknowledge) and how many flexible.
         /// </summary>
         public static void ShowWorkOrderNotice(List<string> workOrdersBizId)
         {
             List<WorkOrder> workOrders = workOrdersBizId.Select(WorkOrderService.Instance.GetWorkOrderByBizId).Where(workOrder => workOrder != null).ToList();
+            int scheduled = workOrders.Count(workOrder => workOrder.PlannedTime.HasValue);
+            int flexible = workOrders.Count(workOrder => !workOrder.PlannedTime.HasValue);
             Intent intent = new Intent(Context, typeof(SendACKMessageActivity));
             intent.AddFlags(ActivityFlags.NewTask);
-            intent.PutExtra("Scheduled.WorkOrders.Counts", workOrders.Count(workOrder => workOrder.PlannedTime.HasValue));
-            intent.PutExtra("Flexible.WorkOrders.Counts", workOrders.Count(workOrder => !workOrder.PlannedTime.HasValue));
+            intent.PutExtra("Scheduled.WorkOrders.Counts", scheduled);
+            intent.PutExtra("Flexible.WorkOrders.Counts", flexible);
             intent.PutExtra("WORK_ORDER_BIZ_ID", string.Join(",", workOrdersBizId));
             Context.StartActivity(intent);
-            notify(Resource.String.New_work_order, Context.GetString(Resource.String.One_new_wo_assigned), new Intent(Context, typeof(NotificationActivity)));
+            // The same text as the notice: scheduled orders first, then flexible ones.
+            int text = scheduled > 0 ? Resource.String.One_new_wo_assigned : flexible > 0 ? Resource.String.Flex_is_avail : Resource.String.New_work_order;
+            notify(Resource.String.New_work_order, Context.GetString(text), new Intent(Context, typeof(NotificationActivity)));
         }
 
         /// <summary>
         /// Posts the app's notification, replacing the one before; a tap starts the intent.
         /// </summary>
-        static void notify(int title, string text, Intent intent)
+        private static void notify(int title, string text, Intent intent)
         {
             Notification notification = new Notification.Builder(Context)
                 .SetContentTitle(Context.GetString(title))

@@ -80,7 +80,7 @@ static class Device
 				ready.WaitOne();
 				if (quit) return;
 			}
-			DeviceHost.Post(() => quit = true);
+			DeviceHost.Post(() => Run("quit"));
 		}) { IsBackground = true }.Start();
 		while (!quit)
 		{
@@ -111,7 +111,7 @@ static class Device
 	{
 		var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		var rest = line.Substring(words[0].Length).TrimStart();
-		if (words[0] == "quit") { quit = true; return; }
+		if (words[0] == "quit") { DeviceHost.Quit(); quit = true; return; }
 		if (!Commands.TryGetValue(words[0], out var command)) { Say("commands: " + string.Join(", ", Commands.Keys) + ", quit"); return; }
 		try { command(words.Skip(1).ToArray(), rest); }
 		catch (DeviceError e) { Say(e.Message); }

@@ -58,7 +58,7 @@ namespace Directions
 				status = "OK",
 				routes = new[] { new
 				{
-					legs = new[] { new { distance = new { value = metres }, duration = new { value = seconds } } },
+					legs = new[] { new { duration = new { value = seconds } } },
 					overview_polyline = new { points = points.ToString() }
 				} }
 			});

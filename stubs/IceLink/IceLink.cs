@@ -33,7 +33,7 @@ namespace FM.IceLink
 			network[Candidate] = this;
 		}
 
-		public Stream[] Streams { get; }
+		Stream[] Streams { get; }
 		// Where peers reach this conference: the signalling carries it to them.
 		public string Candidate { get; }
 		// The peer's candidate; a video frame comes as the JNI handle of an fm.video.Buffer.

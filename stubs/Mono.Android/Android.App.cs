@@ -83,12 +83,11 @@ namespace Android.App
 		}
 	}
 
-	// The status bar: posted notifications, one per id, until tapped or cancelled.
+	// The status bar: posted notifications, one per id, until tapped.
 	public class NotificationManager : Java.Lang.Object
 	{
 		internal static readonly SortedDictionary<int, Notification> Posted = new SortedDictionary<int, Notification>();
 		public void Notify(int id, Notification notification) { lock (Posted) Posted[id] = notification; }
-		public void Cancel(int id) { lock (Posted) Posted.Remove(id); }
 	}
 
 	public enum ActionBarNavigationMode { List = 1 }

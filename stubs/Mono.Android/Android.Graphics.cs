@@ -36,6 +36,19 @@ namespace Android.Graphics
 		public int Height => Sk.Height;
 
 		public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Premul));
+		// The part of the source that x, y, width and height name, drawn through the matrix.
+		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
+		{
+			var bounds = m.Sk.MapRect(SKRect.Create(width, height));
+			var result = new SKBitmap((int)Math.Round(bounds.Width), (int)Math.Round(bounds.Height), SKColorType.Rgba8888, SKAlphaType.Premul);
+			using (var canvas = new SKCanvas(result))
+			{
+				canvas.Translate(-bounds.Left, -bounds.Top);
+				canvas.Concat(m.Sk);
+				canvas.DrawBitmap(source.Sk, SKRect.Create(x, y, width, height), SKRect.Create(width, height));
+			}
+			return new Bitmap(result);
+		}
 		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) =>
 			new Bitmap(src.Sk.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? new SKSamplingOptions(SKFilterMode.Linear) : new SKSamplingOptions(SKFilterMode.Nearest)));
 		public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Sk.Copy());
@@ -68,6 +81,12 @@ namespace Android.Graphics
 		static Bitmap Of(SKBitmap sk) => sk == null ? null : new Bitmap(sk);
 		public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => Of(SKBitmap.Decode(new ReadOnlySpan<byte>(data, offset, length)));
 		public static Bitmap DecodeStream(Stream stream) => Of(SKBitmap.Decode(stream));
+	}
+
+	public class Matrix : Java.Lang.Object
+	{
+		internal SKMatrix Sk = SKMatrix.Identity;
+		public bool PostRotate(float degrees) { Sk = Sk.PostConcat(SKMatrix.CreateRotationDegrees(degrees)); return true; }
 	}
 
 	public class Rect : Java.Lang.Object

@@ -197,9 +197,18 @@ namespace Android.Media
 		public static Android.Graphics.Bitmap CreateVideoThumbnail(string filePath, Android.Provider.ThumbnailKind kind) => null;
 	}
 
-	// No EXIF block is kept: attributes read as absent and saving does nothing.
+	// Reads the orientation that a picture's EXIF holds (SkiaSharp's encoded origin, numbered as EXIF numbers it).
 	public class ExifInterface : Java.Lang.Object
 	{
-		public ExifInterface(string filename) { }
+		public const string TagOrientation = "Orientation";
+		readonly int orientation;
+		public ExifInterface(string filename)
+		{
+			using var codec = SkiaSharp.SKCodec.Create(filename);
+			orientation = codec == null ? 0 : (int)codec.EncodedOrigin;
+		}
+		public int GetAttributeInt(string tag, int defaultValue) => tag == TagOrientation && orientation != 0 ? orientation : defaultValue;
 	}
+
+	public enum Orientation { Normal = 1, Rotate180 = 3, Rotate90 = 6, Rotate270 = 8 }
 }

@@ -207,6 +207,9 @@ namespace Android.Runtime
 			if (top.NoHistory) top.Destroy(false);
 		}
 
+		// The user leaves the app (quit): the shown activity goes to the background, paused and stopped.
+		public static void Quit() => CurrentActivity?.PerformStop();
+
 		// Resumes whatever is on top after the stack changed.
 		internal static void Resume() => CurrentActivity?.PerformResume();
 

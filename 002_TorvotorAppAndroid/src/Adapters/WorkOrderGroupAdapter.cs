@@ -11,7 +11,7 @@ namespace Torvotor.App.Android.Adapters
 {
     /// <summary>
     /// Scheduled orders under one header per day, each with its planned time and, once known, the
-    /// displacement (the spare time before the worker must leave; negative when late). The first
+    /// displacement (the spare time before the worker must leave; negative when late). Every
     /// header holds the button to block the worker.
     /// </summary>
     public class WorkOrderGroupAdapter : BaseExpandableListAdapter

@@ -20,6 +20,7 @@ namespace Torvotor.App.Android.Helpers
 			global::Android.Widget.Toast.MakeText (global::Android.App.Application.Context, "New login is needed", ToastLength.Short).Show();
             // Logout runs before the restart, so the splash screen sees no active session.
             LoginHelper.Instance.UserLogout ();
+            TorvotorApp.StopListeningForCalls ();
 			Intent intent = new Intent (global::Android.App.Application.Context, typeof (SplashActivity));
 			// ClearTask only takes effect together with NewTask. Together they remove the whole
 			// back stack, so Back cannot return to screens that need a login. NewTask is also

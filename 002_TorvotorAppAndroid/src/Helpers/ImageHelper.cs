@@ -22,14 +22,18 @@ namespace Torvotor.App.Android.Helpers
         }
 
         /// <summary>
-        /// The stream is rewound, ready to read. The original's EXIF data is not carried over.
+        /// The stream is rewound, ready to read. The picture is turned by the orientation that the
+        /// original's EXIF gives; the EXIF data itself is not carried over.
         /// </summary>
         public static Stream GetCompressedImageStream(Bitmap bitmap, ExifInterface exif)
         {
             var stream = new MemoryStream();
+            var matrix = new Matrix();
+            matrix.PostRotate(degrees(exif));
             using (var scaled = scale(bitmap, MaxSize))
+            using (var turned = Bitmap.CreateBitmap(scaled, 0, 0, scaled.Width, scaled.Height, matrix, true))
             {
-                scaled.Compress(Bitmap.CompressFormat.Png, 100, stream);
+                turned.Compress(Bitmap.CompressFormat.Png, 100, stream);
             }
             stream.Position = 0;
             return stream;
@@ -45,6 +49,21 @@ namespace Torvotor.App.Android.Helpers
             using (var bitmap = decode(file.Path))
             {
                 return bitmap == null ? null : scale(bitmap, PreviewSize);
+            }
+        }
+
+        private static int degrees(ExifInterface exif)
+        {
+            switch (exif == null ? Orientation.Normal : (Orientation)exif.GetAttributeInt(ExifInterface.TagOrientation, (int)Orientation.Normal))
+            {
+                case Orientation.Rotate90:
+                    return 90;
+                case Orientation.Rotate180:
+                    return 180;
+                case Orientation.Rotate270:
+                    return 270;
+                default:
+                    return 0;
             }
         }
 

@@ -4,6 +4,7 @@ using Android.Gms.Maps.Model;
 using Torvotor.App.Android.Model;
 using Torvotor.Common.Logging;
 using Torvotor.Core.DataAccess.Model;
+using Torvotor.Core.Service.Impl;
 using Org.Json;
 using System;
 using System.Collections.Generic;
@@ -188,7 +189,7 @@ namespace Torvotor.App.Android.Helpers
         {
             var routeInfo = new RouteInfo { RouteSegments = new List<LatLng>() };
             var url = string.Format(CultureInfo.InvariantCulture, "{0}?origin={1},{2}&destination={3},{4}&mode=driving&sensor=false",
-                Torvotor.Core.Service.Impl.AppSettingsService.Instance.GetSafeSetting("directions.url", string.Empty), origin.Latitude, origin.Longitude, latitude, longitude);
+                AppSettingsService.Instance.GetSafeSetting("directions.url", string.Empty), origin.Latitude, origin.Longitude, latitude, longitude);
             try
             {
                 string response;

@@ -44,7 +44,7 @@ namespace Torvotor.App.WebRTC
         /// <summary>
         /// Where the conferences of a session find each other.
         /// </summary>
-        public static string SessionTopic(string sessionId)
+        private static string SessionTopic(string sessionId)
         {
             return string.Format("torvotor.conference.{0}.{1}", TorvotorProperties.TenantId, sessionId);
         }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Torvotor.App.Android.Helpers;
 using Xunit;
 
 namespace Torvotor.Tests.App
@@ -132,14 +133,17 @@ namespace Torvotor.Tests.App
             string screens = run(login + "item listViewWorkOrders 4\ntap startWorkOrderButton\nnfc 04A1B2C3\ntap nextStepButton\ntap nextStepButton\n" +
                 "tap nextStepButton\ntype dataInputTextValue 7\ntype dataInputTextValue:1 SN-5\ntap dataInputDateButton\ndate 2027-03-20\ndialog OK\ntap nextStepButton\n" +
                 "tap materialGroupEditButton\ntype ConsumedValue:1 4\ntap acceptConsumedAssetsButton\ntap materialGroupEditButton:1\ntype ConsumedValue 2\ntap acceptConsumedAssetsButton\n" +
-                "tap nextStepButton\ntap takeOrder_pictureButton\ncamera\ntap nextStepButton\n" +
-                "tap workOrderListingSwipeRefreshLayout\n~sync for jan\nscreen\n");
-            string finished = screens.Substring(screens.IndexOf("> camera", StringComparison.Ordinal));
+                "tap nextStepButton\ntap takeOrder_pictureButton\ncamera\n");
+            // Quit at the last step: the reopened order still has its photo.
+            screens = run("type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\nitem listViewWorkOrders 4\ntap startWorkOrderButton\n" +
+                "tap nextStepButton\ntap nextStepButton\ntap nextStepButton\ntap nextStepButton\nscreen\ntap nextStepButton\ntap workOrderListingSwipeRefreshLayout\n~sync for jan\nscreen\n");
+            Assert.Contains("[0] SquareImageView", after(screens, "screen"));
+            string finished = screens.Substring(screens.IndexOf("> screen", StringComparison.Ordinal));
             Assert.Contains("server: received workorder.finished: {\"OrderKey\":\"WO3\"", finished);
-            Assert.Contains("\"DataInput\":{\"TD1\":7,\"TD2\":false,\"TD3\":\"SN-5\",\"TD4\":\"2027-03-20\"},\"ConsumedAsset\":{\"AT3\":\"4\",\"AT2\":\"2\"}", finished);
+            Assert.Contains("\"DataInput\":{\"TD1\":7,\"TD2\":false,\"TD3\":\"SN-5\",\"TD4\":\"2027-03-20\"},\"ConsumedAsset\":{\"AT3\":\"4\",\"AT2\":\"2\"},\"Picture\":{\"Picture1Path", finished);
             Assert.Contains("#materialGroupCaption \"Seals\"", screens);
             Assert.DoesNotContain("North office", finished.Substring(finished.IndexOf("MainMenuActivity", StringComparison.Ordinal)));
-            Assert.DoesNotContain("North office", after(screens, "screen"));
+            Assert.DoesNotContain("North office", screens.Substring(screens.LastIndexOf("> screen", StringComparison.Ordinal)));
         }
 
         [Fact]
@@ -168,11 +172,15 @@ namespace Torvotor.Tests.App
         {
             run(login);
             string data = Path.Combine(folder, "data.json");
-            File.WriteAllText(data, File.ReadAllText(data).Replace("TuiMPcO52qeKx/0BPn1Qv40e2GyG52kgbIur9/Q8yp8=", "changed"));
+            File.WriteAllText(data, File.ReadAllText(data).Replace("TuiMPcO52qeKx/0BPn1Qv40e2GyG52kgbIur9/Q8yp8=", PasswordHashHelper.CreateHash("jan", "newpw")));
             string screens = run("type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\ntap workOrderListingSwipeRefreshLayout\ndialog OK\n" +
-                "type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\n");
+                "type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\nserver message 1 hi\ntype passwordEditText newpw\ntap btnLogin\n");
             Assert.Contains("\"Session expired\"", after(screens, "tap workOrderListingSwipeRefreshLayout"));
             Assert.Contains("== LoginActivity", after(screens, "dialog OK"));
+            // The old password is refused, and the logged-out worker's messages no longer come.
+            Assert.Contains("toast: Wrong login or password.", screens);
+            Assert.Contains("== LoginActivity", after(screens, "server message 1 hi"));
+            Assert.DoesNotContain("notification [", after(screens, "server message 1 hi"));
             Assert.DoesNotContain("Exception", screens);
             Assert.Contains("== MainMenuActivity", screens.Substring(screens.LastIndexOf("> tap btnLogin", StringComparison.Ordinal)));
         }

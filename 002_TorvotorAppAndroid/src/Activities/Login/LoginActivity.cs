@@ -16,7 +16,8 @@ namespace Torvotor.App.Android.Activities.Login
 
     /// <summary>
     /// Logs a local worker in. The first login, or one after initialsync.force was set,
-    /// synchronizes with the server first, so the workers are on the device.
+    /// synchronizes with the server first, so the workers are on the device; a login that the
+    /// server refuses is refused.
     /// </summary>
     [Activity(Theme = "@style/Torvotor.App.Login", WindowSoftInputMode = SoftInput.StateHidden, ScreenOrientation = ScreenOrientation.Portrait)]
     public class LoginActivity : Activity
@@ -51,6 +52,13 @@ namespace Torvotor.App.Android.Activities.Login
                 if (response == SynchronizeResponseCode.CompletedSuccessfully)
                 {
                     AppSettingsService.Instance.UpdateSetting("initialsync.force", "FALSE");
+                }
+                else if (response == SynchronizeResponseCode.UnableAuthenticateUser)
+                {
+                    // The server refused this login: the phone's own copy of the password may be old.
+                    this.loginButton.Enabled = true;
+                    Toast.MakeText(this, Resource.String.LoginError, ToastLength.Short).Show();
+                    return;
                 }
                 else if (response == SynchronizeResponseCode.CommunicationError)
                 {

@@ -24,8 +24,8 @@ namespace Torvotor.App.Android.Activities.WorkOrders
     /// The end-work-order wizard: NFC tag, technicians, the type's data inputs and consumed
     /// materials (when it has any) and pictures; completing the last step finishes the order.
     /// Started for a work order (WORK_ORDER_BIZ_ID) or for an operation started on the spot at a
-    /// site or installation (WORK_ORDER_TYPE_BIZ_ID, EXECUTION_REASON). Each completed step's task
-    /// data is saved, so a reopened order starts with it.
+    /// site or installation (WORK_ORDER_TYPE_BIZ_ID, EXECUTION_REASON). The steps' task data is
+    /// saved when a step is completed and when the wizard pauses, so a reopened order starts with it.
     /// </summary>
     [Activity(Theme = "@style/Torvotor.App", Label = "EndWorkOrderActivity", ScreenOrientation = ScreenOrientation.Portrait, LaunchMode = LaunchMode.SingleTop, WindowSoftInputMode = SoftInput.AdjustPan)]
     public class EndWorkOrderActivity : global::Android.Support.V4.App.FragmentActivity
@@ -45,6 +45,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders
         private Site site;
         private Installation installation;
         private OrderContext context;
+        private bool finished;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -71,6 +72,21 @@ namespace Torvotor.App.Android.Activities.WorkOrders
             ActionBar.SetDisplayHomeAsUpEnabled(true);
 
             showStep(0);
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            if (workOrder == null || finished)
+                return;
+            // A step not yet shown keeps the data it was given.
+            foreach (var step in steps.Where(step => step.View != null))
+            {
+                var data = step.ToTaskData();
+                if (data != null)
+                    context.TaskData[step.ToTaskDataId] = data;
+            }
+            FilePersistenceService.Instance.Save(persistenceId, context.TaskData);
         }
 
         protected override void OnNewIntent(Intent intent)
@@ -222,6 +238,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders
                     context.TaskData[Constants.WorkOrderExecutionReason] = Intent.GetStringExtra(Constants.ExecutionReason);
                 }
                 context.Finish(TorvotorApp.AppContext.User.UniqueId);
+                finished = true;
                 FilePersistenceService.Instance.Delete<Dictionary<string, object>>(persistenceId);
 
                 SetResult(Result.Ok, null);

@@ -287,9 +287,9 @@ namespace Torvotor.App.Android.Activities.WorkOrders
                 await entity.DownloadMedia ();
                 adapter.NotifyDataSetChanged();
             } else {
-                // Local-only items are built with a null Entity in mixLocalMultimedia, so reading
-                // Entity.MimeType requires the tapped item to have come from server media.
-                ApplicationFileSystemHelper.OpenFile (this, entity.File, entity.Entity.MimeType);
+                // Local-only items are built with a null Entity in mixLocalMultimedia: they open
+                // without a type, and the viewer decides.
+                ApplicationFileSystemHelper.OpenFile (this, entity.File, entity.Entity != null ? entity.Entity.MimeType : null);
             }
         }
 

@@ -25,15 +25,11 @@ namespace Torvotor.App.Android.Adapters.DataInput {
         private void addValue(object sender, EventArgs e) {
             // The same recycling guard as for barcodes.
             if ((string) ((View) sender).Tag == item.BizId && !string.IsNullOrEmpty(holder.TextInput.Text)) {
-                setValues(Convert.ToString(Value).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Concat(new[] { holder.TextInput.Text }));
+                Value = string.Join("\n", Convert.ToString(Value).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Concat(new[] { holder.TextInput.Text }));
+                holder.TextValues.Text = (string) Value;
                 holder.TextInput.Text = string.Empty;
+                RiseItemChangedEvent();
             }
-        }
-
-        private void setValues(System.Collections.Generic.IEnumerable<string> values) {
-            Value = string.Join("\n", values);
-            holder.TextValues.Text = (string) Value;
-            RiseItemChangedEvent();
         }
 
         public override View GetView(View convertView, out View actionableView) {
@@ -58,7 +54,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             addButton.Click += addValue;
 
             addButton.Tag = item.BizId;
-            holder.TextValues.Tag = item.BizId;
             holder.TextTitle.Text = item.Caption;
             holder.TextValues.Text = Convert.ToString(Value);
 

@@ -120,19 +120,18 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 
             Activity.RunOnUiThread(() =>
             {
-                if (!reloadList)
-                {
-                    // Loading more appends only the orders that the list doesn't show yet.
-                    flexibleWorkOrders = flexibleWorkOrders.Where(wo => workOrderAdapter.WorkOrders.All(shown => shown.BizId != wo.BizId)).ToList();
-                }
                 if (reloadList)
                 {
                     this.workOrderAdapter.SetWorkOrders(flexibleWorkOrders);
                 }
-                else if (flexibleWorkOrders.Count != 0)
+                else
                 {
-                    this.workOrderAdapter.AddWorkOrders(flexibleWorkOrders);
-                    
+                    // Loading more appends only the orders that the list doesn't show yet.
+                    flexibleWorkOrders = flexibleWorkOrders.Where(wo => workOrderAdapter.WorkOrders.All(shown => shown.BizId != wo.BizId)).ToList();
+                    if (flexibleWorkOrders.Count != 0)
+                    {
+                        this.workOrderAdapter.AddWorkOrders(flexibleWorkOrders);
+                    }
                 }
                 
                 // The empty message and the list are mutually exclusive. The check uses the

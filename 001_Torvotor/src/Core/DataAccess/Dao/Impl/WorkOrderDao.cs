@@ -117,38 +117,40 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
             Dictionary<long, AssetType> types = new Dictionary<long, AssetType>();
             Dictionary<long, GroupAssetType> groups = new Dictionary<long, GroupAssetType>();
             foreach (AssetAffected assetAffected in assetsAffected)
-            using (IDbCommand sqlCommand = connection.CreateCommand())
             {
-                sqlCommand.CommandText = @"SELECT AT.UNIQUE_ID, AT.BIZ_ID, AT.CAPTION, GAT.UNIQUE_ID, GAT.CAPTION, DP.NAME, DP.VALUE
-                    FROM ASSET_TYPE AT
-                    LEFT JOIN GROUP_ASSET_TYPE GAT ON GAT.UNIQUE_ID = AT.GROUP_ASSET_TYPE_ID
-                    LEFT JOIN DYNAMIC_PROPERTY DP ON DP.EUID_HASH = AT.EUID_HASH
-                    WHERE AT.UNIQUE_ID = @ASSET_TYPE_ID OR AT.GROUP_ASSET_TYPE_ID = @GROUP_ASSET_TYPE_ID";
-                SQLCommandHelper.InsertParameter(sqlCommand, "@ASSET_TYPE_ID", assetAffected.AssetTypeId, DbType.Int64);
-                SQLCommandHelper.InsertParameter(sqlCommand, "@GROUP_ASSET_TYPE_ID", assetAffected.GroupAssetTypeId, DbType.Int64);
-                using (IDataReader reader = SQLCommandHelper.ExecuteQuery(sqlCommand))
+                using (IDbCommand sqlCommand = connection.CreateCommand())
                 {
-                    while (reader.Read())
+                    sqlCommand.CommandText = @"SELECT AT.UNIQUE_ID, AT.BIZ_ID, AT.CAPTION, GAT.UNIQUE_ID, GAT.CAPTION, DP.NAME, DP.VALUE
+                        FROM ASSET_TYPE AT
+                        LEFT JOIN GROUP_ASSET_TYPE GAT ON GAT.UNIQUE_ID = AT.GROUP_ASSET_TYPE_ID
+                        LEFT JOIN DYNAMIC_PROPERTY DP ON DP.EUID_HASH = AT.EUID_HASH
+                        WHERE AT.UNIQUE_ID = @ASSET_TYPE_ID OR AT.GROUP_ASSET_TYPE_ID = @GROUP_ASSET_TYPE_ID";
+                    SQLCommandHelper.InsertParameter(sqlCommand, "@ASSET_TYPE_ID", assetAffected.AssetTypeId, DbType.Int64);
+                    SQLCommandHelper.InsertParameter(sqlCommand, "@GROUP_ASSET_TYPE_ID", assetAffected.GroupAssetTypeId, DbType.Int64);
+                    using (IDataReader reader = SQLCommandHelper.ExecuteQuery(sqlCommand))
                     {
-                        AssetType type;
-                        if (!types.TryGetValue(reader.GetInt64(0), out type))
+                        while (reader.Read())
                         {
-                            type = types[reader.GetInt64(0)] = new AssetType
+                            AssetType type;
+                            if (!types.TryGetValue(reader.GetInt64(0), out type))
                             {
-                                UniqueId = reader.GetInt64(0),
-                                BizId = SQLCommandHelper.StringValue(reader, 1),
-                                Caption = SQLCommandHelper.StringValue(reader, 2)
-                            };
-                            long groupId = reader.IsDBNull(3) ? -type.UniqueId : reader.GetInt64(3);
-                            if (!groups.ContainsKey(groupId))
-                            {
-                                groups[groupId] = new GroupAssetType { UniqueId = groupId, Caption = reader.IsDBNull(3) ? type.Caption : SQLCommandHelper.StringValue(reader, 4) };
+                                type = types[reader.GetInt64(0)] = new AssetType
+                                {
+                                    UniqueId = reader.GetInt64(0),
+                                    BizId = SQLCommandHelper.StringValue(reader, 1),
+                                    Caption = SQLCommandHelper.StringValue(reader, 2)
+                                };
+                                long groupId = reader.IsDBNull(3) ? -type.UniqueId : reader.GetInt64(3);
+                                if (!groups.ContainsKey(groupId))
+                                {
+                                    groups[groupId] = new GroupAssetType { UniqueId = groupId, Caption = reader.IsDBNull(3) ? type.Caption : SQLCommandHelper.StringValue(reader, 4) };
+                                }
+                                type.GroupAssetType = groups[groupId];
                             }
-                            type.GroupAssetType = groups[groupId];
-                        }
-                        if (!reader.IsDBNull(5))
-                        {
-                            type.DynamicProperties[reader.GetString(5)] = new DynamicData { Name = reader.GetString(5), Value = SQLCommandHelper.StringValue(reader, 6) };
+                            if (!reader.IsDBNull(5))
+                            {
+                                type.DynamicProperties[reader.GetString(5)] = new DynamicData { Name = reader.GetString(5), Value = SQLCommandHelper.StringValue(reader, 6) };
+                            }
                         }
                     }
                 }
