@@ -54,6 +54,7 @@ namespace TorvotorServer
         readonly MessageManager messages;
         readonly List<IDisposable> subscriptions = new List<IDisposable>();
         readonly Dictionary<string, Phone> phones = new Dictionary<string, Phone>();
+        readonly HashSet<string> callers = new HashSet<string>();
         int received;
 
         public Server(string folder)
@@ -88,13 +89,15 @@ namespace TorvotorServer
         {
             subscriptions.ForEach(subscription => subscription.Dispose());
             subscriptions.Clear();
+            callers.Clear();
         }
 
         /// <summary>
         /// "assign &lt;work order BizId&gt;": sends the order and its route rows to the workers the
         /// routes name. "call &lt;caller worker id&gt; &lt;called worker id&gt;": a call request from
         /// one worker to another, whose phone joins the call at once; what reaches the caller afterwards
-        /// (a hang-up) is printed. "hangup &lt;worker id&gt;": that worker's phone leaves its call.
+        /// is printed, and at a hang-up (the empty text of a decline) its phone leaves the call.
+        /// "hangup &lt;worker id&gt;": that worker's phone leaves its call.
         /// "message &lt;worker id&gt; &lt;text&gt;": a text message to the worker.
         /// </summary>
         public void Command(string[] args)
@@ -125,8 +128,17 @@ namespace TorvotorServer
                 }
                 string sessionId = new Random().Next(1000000).ToString("D6");
                 join(args[1], sessionId);
-                subscriptions.Add(messages.Subscribe(userTopic(args[1]), message =>
-                    Console.WriteLine("server: worker {0} got {1}: '{2}'", args[1], message.Properties["CopernicoTopic"], ((TextCEMessage)message).Text)));
+                if (callers.Add(args[1]))
+                {
+                    subscriptions.Add(messages.Subscribe(userTopic(args[1]), message =>
+                    {
+                        Console.WriteLine("server: worker {0} got {1}: '{2}'", args[1], message.Properties["CopernicoTopic"], ((TextCEMessage)message).Text);
+                        if (message.Properties["CopernicoTopic"] == "conference" && ((TextCEMessage)message).Text == "")
+                        {
+                            hangup(args[1]);
+                        }
+                    }));
+                }
                 publish(userTopic(args[2]), "conference", new { SessionId = sessionId, WorkerId = long.Parse(args[1]),
                     WorkerName = value(caller, "NAME") + " " + value(caller, "SURE_NAME") }, null);
                 Console.WriteLine("server: call {0} from worker {1} to worker {2}", sessionId, args[1], args[2]);
