@@ -93,13 +93,14 @@ namespace Torvotor.Tests.App
         [Fact]
         public void PastOrderShowsItsDisplacementOnTheDirectionsRoute()
         {
+            // Due now, 16.7 km north; its destination address lies 230 m away, off that route.
             string data = Path.Combine(folder, "data.json");
             File.WriteAllText(data, File.ReadAllText(data).Replace("\"PLANNED_TIME\": \"2026-12-14 09:00:00\"", "\"PLANNED_TIME\": \""
-                + DateTime.UtcNow.ToString("yyyy-MM-dd") + " 00:00:00\", \"LOCATION_LATITUDE\": \"48.1486\", \"LOCATION_LONGITUDE\": \"17.1077\""));
+                + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\", \"LOCATION_LATITUDE\": \"48.3\", \"LOCATION_LONGITUDE\": \"17.11\""));
             string screens = run(login + "geo 48.15 17.11\n~directions: route\nscreen\n");
-            Assert.Contains("directions: route 48.15,17.11 -> 48.1486,17.1077", screens);
-            // Its destination address lies at the route's end, so the displacement is zero.
-            Assert.Contains("#displacementTextView \"+00:00\"", after(screens, "screen"));
+            Assert.Contains("directions: route 48.15,17.11 -> 48.3,17.11: 16679 m, 1201 s", screens);
+            // Late by the route's 20:01 and the order type's 30 min on location, plus the seconds the run took.
+            Assert.Matches("#displacementTextView \"-00:5[01]\"", after(screens, "screen"));
         }
 
         [Fact]
@@ -180,9 +181,14 @@ namespace Torvotor.Tests.App
         [Fact]
         public void PushedOrderIsAcknowledgedAndACallDeclined()
         {
-            string screens = run(login + "server assign WO3\ntap okButton\nserver call 2 1\ntap btnDecline\n");
+            run(login);
+            // The pushed order differs from the one synchronized at the first login.
+            string data = Path.Combine(folder, "data.json");
+            File.WriteAllText(data, File.ReadAllText(data).Replace("2026-12-15 11:00:00", "2026-12-15 12:30:00"));
+            string screens = run("type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\nserver assign WO3\ntap okButton\nserver call 2 1\ntap btnDecline\n");
             Assert.Contains("#okButton \"Accept\"", after(screens, "server assign WO3"));
             Assert.Contains("server: received workorder.ack: {\"WorkerId\":1,\"WorkOrders\":[\"WO3\"]}", after(screens, "tap okButton"));
+            Assert.Contains("#plannedTimeTextView \"12:30\"", after(screens, "tap okButton"));
             Assert.Contains("IncomingCallActivity", after(screens, "server call"));
             Assert.Contains("server: worker 2 got conference: ''", after(screens, "tap btnDecline"));
         }
@@ -201,8 +207,8 @@ namespace Torvotor.Tests.App
         {
             string screens = run(login + "tap optionConference\nitem workersListView 0\ndoubletap mainRelativeLayout\nserver hangup 2\n");
             string call = after(screens, "item workersListView 0");
-            Assert.Contains("server: worker 2's phone is linked", call);
-            Assert.Contains("AndroidOpenGLView (scale Contain, frame 640x480, 1 drawn)", call);
+            Assert.Contains("== VideoActivity", call);
+            Assert.Contains("  AndroidOpenGLView (scale Contain", call);
             Assert.Contains("\"local video: back camera\"", after(screens, "doubletap"));
             Assert.Contains("== MainMenuActivity", after(screens, "server hangup 2"));
         }

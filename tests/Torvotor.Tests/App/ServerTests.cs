@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Torvotor.App.Android;
@@ -14,7 +13,7 @@ using Xunit;
 namespace Torvotor.Tests.App
 {
     /// <summary>
-    /// The app's synchronization and pushes against the server stand-in, over its
+    /// The app's synchronization against the server stand-in, over its
     /// own data file, on a new device database.
     /// </summary>
     [Collection("Core database")]
@@ -56,21 +55,6 @@ namespace Torvotor.Tests.App
             Assert.Equal(SynchronizeResponseCode.CompletedSuccessfully, synchronize("JAN", "secret"));
             Assert.Equal(new[] { "W1", "W2" }, WorkerService.Instance.GetWorkers().Select(w => w.BizId).OrderBy(b => b));
             Assert.Equal("Central pumping station", WorkOrderService.Instance.GetWorkOrderByBizId("WO1").TargetSite.Description);
-        }
-
-        [Fact]
-        public void PushedWorkOrderIsApplied()
-        {
-            synchronize("jan", "secret");
-            LoginHelper.Instance.UserLogin("jan", PasswordHashHelper.CreateHash("jan", "secret"));
-            List<string> changed = null;
-            LoginHelper.Instance.Runtime.WorkOrderAckService.OnWorkOrderChanged += bizIds => changed = bizIds;
-            string data = File.ReadAllText(Path.Combine(folder, "data.json")).Replace("Replace boiler valve", "Replace boiler pump");
-            File.WriteAllText(Path.Combine(folder, "data.json"), data);
-
-            server.Command(new[] { "assign", "WO3" });
-            Assert.Equal(new[] { "WO3" }, changed);
-            Assert.Equal("Replace boiler pump", WorkOrderService.Instance.GetWorkOrderByBizId("WO3").Description);
         }
     }
 }

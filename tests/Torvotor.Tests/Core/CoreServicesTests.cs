@@ -44,8 +44,9 @@ namespace Torvotor.Tests.Core
                 INSERT INTO WORKER (UNIQUE_ID, BIZ_ID, LOGIN, PASSWORD, NAME) VALUES (1, 'W1', 'jdoe', 'HASH1', 'John'), (2, 'W2', 'asmith', 'HASH2', 'Ann');
                 INSERT INTO WORK_ORDER (UNIQUE_ID, BIZ_ID, STATUS, PLANNED_TIME, TARGET_SITE_ID, WORK_ORDER_TYPE_ID) VALUES
                     (1, 'WO1', 'PENDING', '2030-01-01 10:00:00', 1, 1), (2, 'WO2', 'PENDING', NULL, 2, 2), (3, 'WO3', 'PENDING', NULL, 1, 1),
-                    (4, 'WO4', 'FINISHED', '2030-01-02 10:00:00', 1, 1), (5, 'WO5', 'PENDING', NULL, 1, 1);
-                INSERT INTO ROUTE_ORDERS (UNIQUE_ID, WORK_ORDER_ID, ASSIGNED_WORKER_ID) VALUES (1, 1, 1), (2, 2, 1), (3, 3, 2), (4, 4, 1), (5, 5, 1);");
+                    (4, 'WO4', 'FINISHED', '2030-01-02 10:00:00', 1, 1), (5, 'WO5', 'PENDING', NULL, 1, 1),
+                    (6, 'WO6', 'PENDING', '2030-01-03 10:00:00', 2, 2);
+                INSERT INTO ROUTE_ORDERS (UNIQUE_ID, WORK_ORDER_ID, ASSIGNED_WORKER_ID) VALUES (1, 1, 1), (2, 2, 1), (3, 3, 2), (4, 4, 1), (5, 5, 1), (6, 6, 2);");
             AppSettingsService.Instance.SaveOrUpdateSetting("server.address", "localhost");
         }
 
@@ -105,6 +106,7 @@ namespace Torvotor.Tests.Core
         [Fact]
         public void ScheduledAndFlexibleWorkOrdersOfAWorker()
         {
+            // WO6, planned too, is Ann's.
             Assert.Equal(new[] { "WO1" }, bizIds(WorkOrderHelper.GetScheduledWorkOrdersSortedByDate(1, new DateTime(2024, 3, 5))));
             WorkOrder scheduled = WorkOrderService.Instance.GetWorkOrderByBizId("WO1");
             Assert.Equal(new DateTime(2030, 1, 1, 10, 0, 0), scheduled.PlannedTime);

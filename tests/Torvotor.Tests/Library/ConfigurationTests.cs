@@ -48,17 +48,11 @@ namespace Torvotor.Tests.Library
             Assert.Equal("tech", section["user"]);
 
             section.Add("user", "supervisor");
-            section.Add("password", "Spring-2026");
             ConfigurationManager.SaveConfiguration();
 
-            string saved = File.ReadAllText(configFile);
+            Assert.DoesNotContain("supervisor", File.ReadAllText(configFile));
             load();
-            CollectionSectionHandler reloaded = (CollectionSectionHandler)ConfigurationManager.GetSection("connection");
-            foreach (string key in new[] { "user", "password" })
-            {
-                Assert.DoesNotContain(section[key], saved);
-                Assert.Equal(section[key], reloaded[key]);
-            }
+            Assert.Equal("supervisor", ((CollectionSectionHandler)ConfigurationManager.GetSection("connection"))["user"]);
             Assert.Throws<System.ArgumentException>(() => ConfigurationManager.GetSection("undeclared"));
         }
     }

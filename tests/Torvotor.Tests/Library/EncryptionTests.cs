@@ -8,7 +8,7 @@ namespace Torvotor.Tests.Library
         [Fact]
         public void TinyEncryptionRoundTrip()
         {
-            string text = "pa55word";
+            string text = "pa55word!";
             TinyEncription tea = new TinyEncription();
             string encrypted = tea.EncryptToBase64(text, "secret");
             Assert.NotEqual(text, encrypted);
