@@ -19,10 +19,15 @@ namespace Torvotor.Tests.App
 
         readonly string folder = Path.Combine(Path.GetTempPath(), "torvotor-device-" + Guid.NewGuid());
 
+        // The data file's planned days move to tomorrow and the day after, so the list always has
+        // today's empty group, WO1's and WO3's: WO3 is the list's item 4.
+        readonly string tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd "), dayAfter = DateTime.Today.AddDays(2).ToString("yyyy-MM-dd ");
+
         public DeviceTests()
         {
             Directory.CreateDirectory(folder);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "data.json"), Path.Combine(folder, "data.json"));
+            File.WriteAllText(Path.Combine(folder, "data.json"), File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))
+                .Replace("2026-12-15 ", dayAfter).Replace("2026-12-14 ", tomorrow));
         }
 
         public void Dispose()
@@ -96,7 +101,7 @@ namespace Torvotor.Tests.App
         {
             // Due now, 16.7 km north; its destination address lies 230 m away, off that route.
             string data = Path.Combine(folder, "data.json");
-            File.WriteAllText(data, File.ReadAllText(data).Replace("\"PLANNED_TIME\": \"2026-12-14 09:00:00\"", "\"PLANNED_TIME\": \""
+            File.WriteAllText(data, File.ReadAllText(data).Replace("\"PLANNED_TIME\": \"" + tomorrow + "09:00:00\"", "\"PLANNED_TIME\": \""
                 + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\", \"LOCATION_LATITUDE\": \"48.3\", \"LOCATION_LONGITUDE\": \"17.11\""));
             string screens = run(login + "geo 48.15 17.11\n~directions: route\nscreen\n");
             Assert.Contains("directions: route 48.15,17.11 -> 48.3,17.11: 16679 m, 1201 s", screens);
@@ -192,7 +197,7 @@ namespace Torvotor.Tests.App
             run(login);
             // The pushed order differs from the one synchronized at the first login.
             string data = Path.Combine(folder, "data.json");
-            File.WriteAllText(data, File.ReadAllText(data).Replace("2026-12-15 11:00:00", "2026-12-15 12:30:00"));
+            File.WriteAllText(data, File.ReadAllText(data).Replace(dayAfter + "11:00:00", dayAfter + "12:30:00"));
             string screens = run("type loginEditText jan\ntype passwordEditText secret\ntap btnLogin\nserver assign WO3\ntap okButton\nserver call 2 1\ntap btnDecline\n");
             Assert.Contains("#okButton \"Accept\"", after(screens, "server assign WO3"));
             Assert.Contains("server: received workorder.ack: {\"WorkerId\":1,\"WorkOrders\":[\"WO3\"]}", after(screens, "tap okButton"));
