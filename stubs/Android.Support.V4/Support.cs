@@ -29,6 +29,10 @@ namespace Android.Support.V4.App
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 		public virtual void OnResume() { }
 		public virtual void OnPause() { }
+		// Resumed from just before OnResume until just after OnPause, as the support library keeps it.
+		public bool IsResumed { get; private set; }
+		internal void Resume() { IsResumed = true; OnResume(); }
+		internal void Pause() { OnPause(); IsResumed = false; }
 		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 	}
@@ -43,12 +47,12 @@ namespace Android.Support.V4.App
 		{
 			base.OnPostResume();
 			Resumed = true;
-			fragments?.Each(f => f.OnResume());
+			fragments?.Each(f => f.Resume());
 		}
 
 		protected override void OnPause()
 		{
-			if (Resumed) fragments?.Each(f => f.OnPause());
+			if (Resumed) fragments?.Each(f => f.Pause());
 			Resumed = false;
 			base.OnPause();
 		}
@@ -82,14 +86,14 @@ namespace Android.Support.V4.App
 			}
 			Added.Add(fragment);
 			container.AddView(fragment.View);
-			if (activity.Resumed) fragment.OnResume();
+			if (activity.Resumed) fragment.Resume();
 			activity.InvalidateOptionsMenu();
 		}
 
 		internal void Detach(Fragment fragment, ViewGroup container)
 		{
 			if (!Added.Remove(fragment)) return;
-			if (activity.Resumed) fragment.OnPause();
+			if (activity.Resumed) fragment.Pause();
 			container.RemoveView(fragment.View);
 			activity.InvalidateOptionsMenu();
 		}

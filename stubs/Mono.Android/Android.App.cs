@@ -194,19 +194,6 @@ namespace Android.App
 		public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 		public void InvalidateOptionsMenu() => DeviceHost.Post(() => { if (state == State.Resumed) MakeMenu(); });
 
-		// A file: uri answers its path in the _data column.
-		public Android.Database.ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
-			=> uri.ToString().StartsWith("file:") ? new PathCursor(uri.Path) : null;
-
-		sealed class PathCursor : Java.Lang.Object, Android.Database.ICursor
-		{
-			readonly string path;
-			public PathCursor(string path) { this.path = path; }
-			public int GetColumnIndexOrThrow(string columnName) => columnName == "_data" ? 0 : throw new Java.Lang.IllegalArgumentException("column '" + columnName + "' does not exist");
-			public bool MoveToFirst() => true;
-			public string GetString(int columnIndex) => path;
-		}
-
 		void MakeMenu()
 		{
 			menuMade = true;

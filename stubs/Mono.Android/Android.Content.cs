@@ -70,6 +70,19 @@ namespace Android.Content
 	public class ContentResolver : Java.Lang.Object
 	{
 		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Path);
+
+		// A file: uri answers its path in the _data column.
+		public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+			=> uri.ToString().StartsWith("file:") ? new PathCursor(uri.Path) : null;
+
+		sealed class PathCursor : Java.Lang.Object, Android.Database.ICursor
+		{
+			readonly string path;
+			public PathCursor(string path) { this.path = path; }
+			public int GetColumnIndexOrThrow(string columnName) => columnName == "_data" ? 0 : throw new Java.Lang.IllegalArgumentException("column '" + columnName + "' does not exist");
+			public bool MoveToFirst() => true;
+			public string GetString(int columnIndex) => path;
+		}
 	}
 
 	[Flags]

@@ -82,10 +82,11 @@ namespace Android.Locations
 
 	// Finds addresses in the table addresses.txt beside the device (from stubs/Mono.Android, which a user
 	// can edit): "address | latitude | longitude" a line. An address not in it gives an empty list.
+	// The lookup runs off the main thread, as Android's does.
 	public class Geocoder : Java.Lang.Object
 	{
 		public Geocoder(Context context) { }
-		public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.FromResult<IList<Address>>(
+		public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.Run<IList<Address>>(() =>
 			System.IO.File.ReadLines(System.IO.Path.Combine(DeviceHost.BaseDir, "addresses.txt")).Select(line => line.Split('|'))
 				.Where(cells => cells.Length == 3 && string.Equals(cells[0].Trim(), locationName?.Trim(), StringComparison.OrdinalIgnoreCase))
 				.Take(maxResults)

@@ -605,7 +605,7 @@ namespace Android.Widget
 		}
 		public int SelectedItemPosition => selected;
 		public Java.Lang.Object SelectedItem => selected >= 0 && adapter != null && selected < adapter.Count ? adapter.GetItem(selected) : null;
-		internal void SetSelection(int position) { selected = position; Changed(); }
+		public void SetSelection(int position) { selected = position; Changed(); }
 
 		internal override IEnumerable<int> Shown(int count)
 		{

@@ -62,7 +62,7 @@ namespace Torvotor.App.Android.Activities
             this.myMap = this.mapFrag.Map;
 
             // set info window adapter
-            this.myMap.SetInfoWindowAdapter(new CustomMarkerWindowAdapter(this));
+            this.myMap?.SetInfoWindowAdapter(new CustomMarkerWindowAdapter(this));
 
             // get buttons
             this.navigationButton = FindViewById<Button>(Resource.Id.button_navigation);

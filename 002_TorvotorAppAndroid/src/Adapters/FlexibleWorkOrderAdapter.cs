@@ -51,8 +51,6 @@ namespace Torvotor.App.Android.Adapters
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
-			// A reused row keeps whatever the expected-duration text held before, because that
-			// field is only set when MinTime has a value.
 			var item = workOrders.ElementAt (position);
 			View view = convertView;
 			if (view == null) // otherwise create a new one
@@ -86,9 +84,14 @@ namespace Torvotor.App.Android.Adapters
 			
 			if(neededTime.HasValue)
 			{
-				// The "hh" format drops whole days, so 1500 minutes (25 h) shows as "01:00 h".
+				// Whole hours, days included: 1500 minutes (25 h) shows as "25:00 h".
 				TimeSpan time = TimeSpan.FromMinutes(item.WorkOrderType.MinTime.Value);
-				textViewSite.Text = string.Format("{0}: {1} h", context.Resources.GetString(Resource.String.expected_duration), time.ToString(@"hh\:mm"));
+				textViewSite.Text = string.Format("{0}: {1:00}:{2:00} h", context.Resources.GetString(Resource.String.expected_duration), (int)time.TotalHours, time.Minutes);
+			}
+			else
+			{
+				// A reused row may still show the duration of the order it showed before.
+				textViewSite.Text = string.Empty;
 			}
 		
 			textViewSite = view.FindViewById<TextView> (Resource.Id.distanceTextView);
@@ -155,12 +158,13 @@ namespace Torvotor.App.Android.Adapters
 					foreach(var pair in sortedList)
 					{
 						distances.Add(pair.Key,pair.Value);
-						// Orders whose site is missing from the map are dropped from the list, and
-						// an order with no target site throws here. Several orders at one site
-						// stay together in their original relative order.
-						var selWorkOrder = workOrders.Where(x => x.TargetSite.BizId == pair.Key);
+						// Several orders at one site stay together in their original relative
+						// order.
+						var selWorkOrder = workOrders.Where(x => x.TargetSite != null && x.TargetSite.BizId == pair.Key);
 						sortedWorkOrders.AddRange(selWorkOrder);
 					}
+					// Orders with no site, or whose site is missing from the map, follow in their order.
+					sortedWorkOrders.AddRange(workOrders.Where(x => !sortedWorkOrders.Contains(x)).ToList());
 					workOrders.Clear();
 					workOrders.AddRange(sortedWorkOrders);
 					NotifyDataSetChanged();

@@ -15,6 +15,14 @@ namespace Torvotor.App.Android.Controls
         private System.DateTime _date;
         private readonly DatePickerDialog.IOnDateSetListener _listener;
 
+        /// <summary>
+        /// The system recreates the fragment with this constructor after the activity was
+        /// recreated; the dialog then shows today and no listener hears the date.
+        /// </summary>
+        public DatePickerDialogFragment() : this(null, System.DateTime.Today, null)
+        {
+        }
+
         public DatePickerDialogFragment(Context context,
                 System.DateTime date, DatePickerDialog.IOnDateSetListener listener)
         {
@@ -28,7 +36,7 @@ namespace Torvotor.App.Android.Controls
         /// </summary>
         public override Dialog OnCreateDialog(Bundle savedState)
         {
-            var dialog = new DatePickerDialog(_context, _listener, _date.Year,
+            var dialog = new DatePickerDialog(_context ?? Activity, _listener, _date.Year,
                     _date.Month - 1, _date.Day);
 
             return dialog;

@@ -47,18 +47,14 @@ namespace Torvotor.App.Android.Controls
             }
 
 
-            // A load counts as finished only once the total grows; if it doesn't, previousTotal
-            // resets to 0 so the next scroll counts any growth.
+            // A load counts as finished only once the total grows past the total it was asked
+            // at; scrolls before that request nothing more.
             if (isLoading)
             {
                 if (totalItemCount > previousTotal)
                 {
                     isLoading = false;
                     previousTotal = totalItemCount;
-                }
-                else
-                {
-                    previousTotal = 0;
                 }
             }
 
@@ -69,6 +65,7 @@ namespace Torvotor.App.Android.Controls
             if (visibleItemCount + firstVisibleItem >= totalItemCount - visibleThreshold && !isLoading)
             {
                 isLoading = true;
+                previousTotal = totalItemCount;
                 // EndlessListener must be set before scrolling reaches the end, or this call
                 // fails.
                 EndlessListener.LoadData();

@@ -161,10 +161,9 @@ namespace Torvotor.App.Android.Helpers
             Intent viewFileIntent = new Intent(Intent.ActionView);
             viewFileIntent.SetDataAndType(global::Android.Net.Uri.Parse(file.ToURI().ToString()), mimeType);
             viewFileIntent.SetFlags(ActivityFlags.NoHistory);
-            // SetFlags replaces rather than combines, so only NewTask is in effect when the
-            // activity starts.
-            viewFileIntent.SetFlags(ActivityFlags.ClearTask);
-            viewFileIntent.SetFlags(ActivityFlags.NewTask);
+            // AddFlags combines, so all three flags are in effect when the activity starts.
+            viewFileIntent.AddFlags(ActivityFlags.ClearTask);
+            viewFileIntent.AddFlags(ActivityFlags.NewTask);
 
             try
             {

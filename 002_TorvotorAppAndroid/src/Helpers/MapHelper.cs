@@ -235,6 +235,7 @@ namespace Torvotor.App.Android.Helpers
                 }
             }
             catch (IOException) { } //possibly canceled request
+            catch (WebException) { } //no answer, or an error status
             finally
             {
                 request = null;

@@ -105,7 +105,7 @@ namespace Torvotor.App.Android.Helpers
 				// Only the date part goes into the parameter, so an order planned at any time on
 				// minDate itself still passes the >= test. For example, 2024-03-05 14:30 becomes
 				// "2024-03-05".
-				var minDateString = minDate.ToString("yyyy-MM-dd");
+				var minDateString = minDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 				var parameters = new SQLParameters();
 				parameters.Add("WORKER_ID", workerId, SQLType.Int);
 				parameters.Add("MIN_DATE", minDateString, SQLType.String);
@@ -238,7 +238,7 @@ namespace Torvotor.App.Android.Helpers
 				// An empty IN () is invalid SQL, so an empty id list uses IN ('') instead.
 				query = string.Format(query, bizParamNames.Count > 0 ? string.Join(",", bizParamNames) : "''");
 				// Dropping the time of day means the whole of minDate is included.
-				var minDateString = minDate.ToString("yyyy-MM-dd");
+				var minDateString = minDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 				var parameters = new SQLParameters();
 				parameters.Add("WORKER_ID", workerId, SQLType.Int);
 				parameters.Add("MIN_DATE", minDateString, SQLType.String);

@@ -63,6 +63,9 @@ namespace Torvotor.App.Android.Helpers
                 if (!string.IsNullOrEmpty(worker.BlockedReason))
                 {
                     int dashIndex = worker.BlockedReason.IndexOf("-");
+                    // A reason with no dash is all type.
+                    if (dashIndex < 0)
+                        dashIndex = worker.BlockedReason.Length;
                     reasonType = worker.BlockedReason.Substring(0, dashIndex).Trim();
                     reasonDescription = worker.BlockedReason.Substring(dashIndex).Replace("-", "").Trim();
                 }

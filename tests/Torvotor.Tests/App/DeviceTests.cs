@@ -57,7 +57,12 @@ namespace Torvotor.Tests.App
                     {
                         while (action.StartsWith("~") && !screens.ToString().Contains(action.Substring(1)) && Monitor.Wait(screens, 30000)) { }
                     }
-                    if (!action.StartsWith("~"))
+                    // "+path": a file turns up on the device meanwhile.
+                    if (action.StartsWith("+"))
+                    {
+                        File.WriteAllText(Path.Combine(folder, action.Substring(1)), action);
+                    }
+                    else if (!action.StartsWith("~"))
                     {
                         device.StandardInput.WriteLine(action);
                     }
@@ -97,6 +102,33 @@ namespace Torvotor.Tests.App
         }
 
         [Fact]
+        public void FlexibleOrdersReloadOnAPushAndFilterByDuration()
+        {
+            // A survey with no duration at the North office, an inspection at the South depot (which
+            // has no position stored, so its order comes first until the distances arrive) and an
+            // order with no site.
+            string data = Path.Combine(folder, "data.json");
+            File.WriteAllText(data, File.ReadAllText(data).Replace("\"Rows\": [", "\"Rows\": [" +
+                "{\"Table\": \"WORK_ORDER_TYPE\", \"Values\": {\"UNIQUE_ID\": \"3\", \"BIZ_ID\": \"WOT3\", \"CAPTION\": \"Survey\"}}," +
+                "{\"Table\": \"WORK_ORDER\", \"Values\": {\"UNIQUE_ID\": \"4\", \"BIZ_ID\": \"WO4\", \"STATUS\": \"PENDING\", \"TARGET_SITE_ID\": \"2\", \"WORK_ORDER_TYPE_ID\": \"3\"}}," +
+                "{\"Table\": \"WORK_ORDER\", \"Values\": {\"UNIQUE_ID\": \"5\", \"BIZ_ID\": \"WO5\", \"STATUS\": \"PENDING\", \"WORK_ORDER_TYPE_ID\": \"1\"}}," +
+                "{\"Table\": \"WORK_ORDER\", \"Values\": {\"UNIQUE_ID\": \"6\", \"BIZ_ID\": \"WO6\", \"STATUS\": \"PENDING\", \"TARGET_SITE_ID\": \"3\", \"WORK_ORDER_TYPE_ID\": \"1\"}}," +
+                "{\"Table\": \"ROUTE_ORDERS\", \"Values\": {\"UNIQUE_ID\": \"6\", \"WORK_ORDER_ID\": \"6\", \"ASSIGNED_WORKER_ID\": \"1\"}}," +
+                "{\"Table\": \"ROUTE_ORDERS\", \"Values\": {\"UNIQUE_ID\": \"4\", \"WORK_ORDER_ID\": \"4\", \"ASSIGNED_WORKER_ID\": \"1\"}}," +
+                "{\"Table\": \"ROUTE_ORDERS\", \"Values\": {\"UNIQUE_ID\": \"5\", \"WORK_ORDER_ID\": \"5\", \"ASSIGNED_WORKER_ID\": \"1\"}},"));
+            string screens = run(login + "geo 48.17 17.14\nitem list 1\nserver assign WO2\ntap okButton\n" +
+                "menu menu_search\ntype searchDurationFrom 0\ntype searchDurationTo 100\ndialog OK\n");
+            // The survey, nearest, shows in the row that showed the inspection's duration.
+            string flexible = after(screens, "item list 1");
+            Assert.Matches("North office(.|\\n)+\"Survey\"\\s+TextView #ExpectedDurationTextView \"\"(.|\\n)+Central pumping station", flexible);
+            // The pushed order reloads the list without a position, the order with no site too.
+            Assert.DoesNotContain("threw", screens);
+            string filtered = after(screens, "dialog OK");
+            Assert.Contains("#workorderTypeTextView \"Repair\"", filtered);
+            Assert.DoesNotContain("Survey", filtered);
+        }
+
+        [Fact]
         public void PastOrderShowsItsDisplacementOnTheDirectionsRoute()
         {
             // Due now, 16.7 km north; its destination address lies 230 m away, off that route.
@@ -114,7 +146,8 @@ namespace Torvotor.Tests.App
         {
             Directory.CreateDirectory(Path.Combine(folder, "media"));
             File.WriteAllText(Path.Combine(folder, "media", "manual.txt"), "Pump manual " + Guid.NewGuid());
-            string screens = run(login + "item list 2\nitem list_sites 0\ntap installationMultimediaButton\nitem MultimediaListView 0\n~server: GET\nscreen\n");
+            string screens = run(login + "item list 2\nitem list_sites 0\ntap installationMultimediaButton\nitem MultimediaListView 0\n~server: GET\nscreen\n" +
+                "server message 1 hi\nnotification 0\n~MessageDetailTextView\n+device/sdcard/TorvotorCloud/Media/Customers/C1/Sites/S1/Instalations/I1/Documents/report.txt\nback\n");
             Assert.Contains("#installationCaptionTextView \"Boiler B-2\"", after(screens, "item list_sites 0"));
             string media = after(screens, "tap installationMultimediaButton");
             Assert.Contains("#CountOfDocumentsLabel \"1\"", media);
@@ -122,6 +155,8 @@ namespace Torvotor.Tests.App
             Assert.Contains("server: GET /media/manual.txt: sent", screens);
             string downloaded = Directory.GetFiles(Path.Combine(folder, "device"), "manual.txt", SearchOption.AllDirectories).Single();
             Assert.Equal(File.ReadAllText(Path.Combine(folder, "media", "manual.txt")), File.ReadAllText(downloaded));
+            // A document that turned up while a message covered the list shows when the list returns.
+            Assert.Contains("#MultimediaItem_txtFileName \"report.txt\"", after(screens, "back"));
         }
 
         [Fact]
@@ -209,20 +244,24 @@ namespace Torvotor.Tests.App
         [Fact]
         public void TextMessageIsNotifiedAndOpensItsDetails()
         {
-            string screens = run(login + "server message 2 For Eva\nserver message 1 Pump P-100 pressure drop\nnotification 0\n");
+            string screens = run(login + "server message 2 For Eva\nserver message 1 Pump P-100 pressure drop\nnotification 0\nserver message 1 Valve V-3 closed\nnotification 0\n");
             Assert.DoesNotContain("notification [0]", after(screens, "server message 2"));
             Assert.Contains("notification [0] New message: Pump P-100 pressure drop", after(screens, "server message 1"));
             Assert.Contains("#MessageDetailTextView \"Pump P-100 pressure drop\"", after(screens, "notification 0"));
+            Assert.Contains("#MessageDetailTextView \"Valve V-3 closed\"", screens.Substring(screens.LastIndexOf("> notification 0", StringComparison.Ordinal)));
         }
 
         [Fact]
         public void CalledWorkersPhoneJoinsAndItsHangUpEndsTheCall()
         {
-            string screens = run(login + "tap optionConference\nitem workersListView 0\ndoubletap mainRelativeLayout\nserver hangup 2\n");
+            string screens = run(login + "tap optionConference\nitem workersListView 0\ndoubletap mainRelativeLayout\nserver message 1 hi\nnotification 0\nback\nserver hangup 2\n");
             string call = after(screens, "item workersListView 0");
             Assert.Contains("== VideoActivity", call);
             Assert.Contains("  AndroidOpenGLView (scale Contain", call);
             Assert.Contains("\"local video: back camera\"", after(screens, "doubletap"));
+            // A message read meanwhile leaves the call as it was.
+            Assert.DoesNotContain("leave", after(screens, "notification 0"));
+            Assert.Contains("  AndroidOpenGLView (scale Contain", after(screens, "back"));
             Assert.Contains("== MainMenuActivity", after(screens, "server hangup 2"));
         }
 
@@ -237,8 +276,13 @@ namespace Torvotor.Tests.App
         [Fact]
         public void WorkerChangesReachTheServerAndComeBackOnANewPhone()
         {
-            run(login + "menu menu_profile\ntap actionbar_button\ntype username Janko\ntype userCurrentPassword secret\ntype userNewPassword newpw\n" +
+            // Jan's language is the second in the profile's list.
+            string data = Path.Combine(folder, "data.json");
+            File.WriteAllText(data, File.ReadAllText(data).Replace("jan@acme.test\",\n    \"CULTURE_CODE\": \"en-US\"", "jan@acme.test\",\n    \"CULTURE_CODE\": \"sk-SK\""));
+            string changes = run(login + "menu menu_profile\ntap actionbar_button\ntype username Janko\ntype userCurrentPassword secret\ntype userNewPassword newpw\n" +
                 "type userConfirmPassword newpw\ntap actionbar_button\nback\ntap blockWorkerButton\ndialog OK\n");
+            Assert.Contains("#languageSpinner \"sk-SK\"", after(changes, "tap actionbar_button"));
+            Assert.Contains("\"CULTURE_CODE\":\"sk-sk\"", changes);
             Directory.Delete(Path.Combine(folder, "device"), true);
             string screens = run(login.Replace("secret", "newpw") + "tap blockWorkerButton\nmenu menu_profile\n");
             Assert.Contains("\"Unblock\"", after(screens, "tap blockWorkerButton"));

@@ -7,6 +7,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Android.Locations;
 using Torvotor.App.Android.Helpers;
+using Torvotor.App.Android.Services.Persistence;
 using Torvotor.Copernico;
 using Torvotor.Copernico.Message;
 using Torvotor.Copernico.Message.Impl;
@@ -154,6 +155,18 @@ namespace Torvotor.Tests.Core
             AppSettingsService.Instance.UpdateSetting("test.setting", "2");
             Assert.Equal("2", AppSettingsService.Instance.GetSafeSetting("test.setting", "none"));
             Assert.Equal("1", SystemService.Instance.GetProperty("mobile.db.version"));
+        }
+
+        [Fact]
+        public void PersistedObjectsOfTwoTypesUnderOneIdStayApart()
+        {
+            string id = "test-" + Guid.NewGuid();
+            FilePersistenceService.Instance.Save(id, "text");
+            FilePersistenceService.Instance.Save(id, new byte[] { 7 });
+            FilePersistenceService.Instance.Delete<byte[]>(id);
+            Assert.Equal("text", FilePersistenceService.Instance.Load<string>(id));
+            Assert.Null(FilePersistenceService.Instance.Load<byte[]>(id));
+            FilePersistenceService.Instance.Delete<string>(id);
         }
 
         [Fact]

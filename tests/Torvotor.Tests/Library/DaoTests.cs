@@ -78,7 +78,17 @@ namespace Torvotor.Tests.Library
 
             using (IDbTransaction transaction = connection.BeginTransaction())
             {
+                dao.Insert("SITE", "UNIQUE_ID, BIZ_ID, EUID_HASH", "11, 'S3', 'h3'", transaction);
+                dao.InsertDynamic("h3", new List<DynamicData> { new DynamicData { UniqueId = 3, Name = "size", Value = "L" } }, transaction);
                 dao.DeleteDynamics("SITE", 10, transaction);
+                transaction.Commit();
+            }
+            Assert.Equal("size", scalar("SELECT NAME FROM DYNAMIC_PROPERTY"));
+
+            // Every site's hash goes, not only the first one's.
+            using (IDbTransaction transaction = connection.BeginTransaction())
+            {
+                dao.DeleteDynamics("SITE", transaction);
                 dao.Delete("SITE", transaction);
                 transaction.Commit();
             }

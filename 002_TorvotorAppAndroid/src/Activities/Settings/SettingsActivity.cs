@@ -98,10 +98,11 @@ namespace Torvotor.App.Android.Activities.Settings
             settingsView = FindViewById(global::Android.Resource.Id.List);
             settingsView.Visibility = ViewStates.Invisible;
 
-            // The stream is read here and left open.
-            Stream stream = this.Assets.Open(Constants.Security.File);
             Java.Util.Properties properties = new Java.Util.Properties();
-            properties.Load(stream);
+            using (Stream stream = this.Assets.Open(Constants.Security.File))
+            {
+                properties.Load(stream);
+            }
             securityCode = properties.GetProperty(Constants.Security.Code);
 
             View dialogView = this.LayoutInflater.Inflate(Resource.Layout.DialogSecurity, null);

@@ -248,8 +248,11 @@ namespace Torvotor.App.Android.Activities.UserProfile
                 {
                     if (data != null)
                     {
-                        var bmp = BitmapFactory.DecodeStream(this.ContentResolver.OpenInputStream(data.Data));
-                        this.updateUserPicture(bmp, this.originalExif);
+                        using (var input = this.ContentResolver.OpenInputStream(data.Data))
+                        {
+                            var bmp = BitmapFactory.DecodeStream(input);
+                            this.updateUserPicture(bmp, this.originalExif);
+                        }
                     }
                 }
                 else
@@ -274,15 +277,9 @@ namespace Torvotor.App.Android.Activities.UserProfile
                             photoUri = data.Data;
                         }
 
-                        // Gallery URIs that have no _data column give no path. The EXIF data is
-                        // then read from the shared profile file path instead.
-                        if (string.IsNullOrEmpty(photoPath))
-                        {
-                            imageFile = imageFile ?? new Java.IO.File(imageDir, UserPhotoFilename);
-                            photoPath = imageFile.Path;
-                        }
-
-                        this.originalExif = new global::Android.Media.ExifInterface(photoPath);
+                        // Gallery URIs that have no _data column give no path, and so no EXIF data:
+                        // the picture is then kept as it is.
+                        this.originalExif = string.IsNullOrEmpty(photoPath) ? null : new global::Android.Media.ExifInterface(photoPath);
                         // Cropping is the second step; its result comes back under
                         // CropImageRequestCode.
                         this.CropImageActyvity(photoUri);
@@ -305,17 +302,15 @@ namespace Torvotor.App.Android.Activities.UserProfile
             string doc = null;
             var projection = new[] { MediaStore.Images.ImageColumns.Data };
 
-            // ManagedQuery is tied to the activity lifecycle; the cursor is still disposed here.
-            using (var cursor = this.ManagedQuery(uri, projection, null, null, null))
+            // The cursor is not managed by the activity, so closing it here is the only close.
+            using (var cursor = this.ContentResolver.Query(uri, projection, null, null, null))
             {
                 if (cursor != null)
                 {
                     var columnIndex = cursor.GetColumnIndexOrThrow(MediaStore.Images.ImageColumns.Data);
-                    // The return value is ignored. If the cursor is empty, GetString is called on
-                    // an invalid position.
-                    cursor.MoveToFirst();
-
-                    doc = cursor.GetString(columnIndex);
+                    // An empty cursor gives no path.
+                    if (cursor.MoveToFirst())
+                        doc = cursor.GetString(columnIndex);
                 }
             }
 
@@ -383,6 +378,10 @@ namespace Torvotor.App.Android.Activities.UserProfile
                 this.currentPassword.Text = string.Empty;
                 this.newPassword.Text = string.Empty;
                 this.confirmPassword.Text = string.Empty;
+                // The spinner starts at the user's language (stored in any case), so saving keeps it
+                // unless another is picked.
+                this.newLanguage.SetSelection(Math.Max(0, Array.FindIndex(this.Resources.GetStringArray(Resource.Array.languages),
+                    language => language.Equals(TorvotorApp.AppContext.User.CultureCode, StringComparison.OrdinalIgnoreCase))));
 
                 this.editUserProfile.Visibility = ViewStates.Visible;
                 this.viewUserProfile.Visibility = ViewStates.Gone;
@@ -457,7 +456,7 @@ namespace Torvotor.App.Android.Activities.UserProfile
 
                 // change language
                 string selectedLanguage = this.newLanguage.SelectedItem.ToString();
-                if (selectedLanguage != TorvotorApp.AppContext.User.CultureCode)
+                if (!selectedLanguage.Equals(TorvotorApp.AppContext.User.CultureCode, StringComparison.OrdinalIgnoreCase))
                 {
                     WorkerHelper.SetApplicationLanguage(this, this.newLanguage.SelectedItem.ToString());
                     // Finish only schedules teardown; the update and refresh below still run on

@@ -60,7 +60,7 @@ namespace Torvotor.App.Android.Activities.WebRTC
             btnDecline.Click += delegate
             {
                 // Declining tells the caller by worker id before the screen closes; accepting
-                // leaves this activity open.
+                // leaves this activity open under the call screen until that closes.
                 WebConferenceHelper.SendHangOutMessage(callInfo.WorkerId);
 
                 Finish();
@@ -86,6 +86,14 @@ namespace Torvotor.App.Android.Activities.WebRTC
 			// Stopping on pause keeps the ring from going on once the screen is hidden, declined
 			// or accepted.
 			ringtone.Stop();
+		}
+
+		protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+		{
+			base.OnActivityResult(requestCode, resultCode, data);
+			// The accepted call's screen has closed: the call is over, so this screen goes too,
+			// before it would resume and ring again.
+			Finish();
 		}
     }
 }

@@ -166,15 +166,19 @@ namespace Torvotor.App.Android.Activities.WebRTC
 
         public override void Finish()
         {
-            // Stop runs from both Finish and OnStop; the flags make the second call do nothing.
+            // Stop runs from both Finish and OnDestroy; the flags make the second call do nothing.
             Stop();
             base.Finish();
         }
 
-        protected override void OnStop()
+        /// <summary>
+        /// A stopped screen keeps its call, as when another screen covers it for a while; the call
+        /// ends when the screen goes.
+        /// </summary>
+        protected override void OnDestroy()
         {
             Stop();
-            base.OnStop();
+            base.OnDestroy();
         }
         private void Stop()
         {
@@ -238,9 +242,8 @@ namespace Torvotor.App.Android.Activities.WebRTC
             RunOnUiThread(() =>
             {
                 AlertDialog.Builder builder = new AlertDialog.Builder(this);
-                // The error text is used as a format string; braces in it would break
-                // string.Format.
-                builder.SetMessage(string.Format(format, args));
+                // A bare error text is shown as it is, so braces in it are kept.
+                builder.SetMessage(args.Length == 0 ? format : string.Format(format, args));
                 builder.SetPositiveButton("OK", (sender, e) =>
                 {
                 });

@@ -50,8 +50,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders
         private List<MultimediaItemEntity> workOrderMultimedia;
 
         /// <summary>
-        /// Each per-type list is filtered once and then cached, so later rebuilds of
-        /// workOrderMultimedia do not reach these lists.
+        /// Each per-type list is filtered anew from workOrderMultimedia whenever its tab is shown.
         /// </summary>
         private IList<MultimediaItemEntity> videos;
         private IList<MultimediaItemEntity> images;
@@ -295,10 +294,8 @@ namespace Torvotor.App.Android.Activities.WorkOrders
 
         private void updateListOfDocuments()
         {
-            // Filled only the first time, so items merged by later updateView calls do not show in
-            // this list while the counts do include them.
-            if(documents == null)
-                documents = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Document).ToList();
+            // Filled from the items that updateView has just merged, as the counts are.
+            documents = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Document).ToList();
 
             var documentListView = new MultimediaDocumentsAdapter(this, documents);
             multimediaListView.Adapter = documentListView;
@@ -307,8 +304,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders
 
         private void updateListOfImages()
         {
-            if(images == null)
-                images = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Image).ToList();
+            images = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Image).ToList();
 
             var imagesListView = new MultimediaImagesAdapter(this, images);
             multimediaListView.Adapter = imagesListView;
@@ -317,8 +313,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders
 
         private void updateListOfVideos()
         {
-            if(videos == null)
-                videos = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Video).ToList();
+            videos = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Video).ToList();
             
             var videosListView = new MultimediaVideosAdapter(this, videos);
             multimediaListView.Adapter = videosListView;

@@ -60,10 +60,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
                 LayoutInflater inflater = LayoutInflater.From(context);
                 convertView = inflater.Inflate(Resource.Layout.DataInputBarcode, null);
 
-                // The mandatory flag is set only when the view is inflated. A recycled view keeps
-                // the flag of the row that created it.
-                UpdateMandatoryFlag(convertView);
-
                 parent = new BarcodeViewHolder();
                 parent.TextTitle = convertView.FindViewById<TextView>(Resource.Id.dataInputBarcodeTitle);
                 parent.TextInput = convertView.FindViewById<EditText>(Resource.Id.dataInputBarcodeText);
@@ -80,6 +76,8 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             else {
                 parent = (BarcodeViewHolder)convertView.Tag;
             }
+            // Set on every bind, as a recycled view may come from a row with the other setting.
+            UpdateMandatoryFlag(convertView);
 
             // Unsubscribing first stops the handler from stacking up each time this view is bound
             // again.

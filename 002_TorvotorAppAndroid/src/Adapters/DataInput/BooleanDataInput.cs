@@ -40,8 +40,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
                 LayoutInflater inflater = LayoutInflater.From(context);
                 convertView = inflater.Inflate(Resource.Layout.DataInputBoolean, null);
 
-                UpdateMandatoryFlag(convertView);
-
                 parent = new BooleanViewHolder();
                 parent.TextTitle = convertView.FindViewById<TextView>(Resource.Id.dataInputBooleanTitle);
                 parent.RadioGroup = convertView.FindViewById<RadioGroup>(Resource.Id.dataInputRadioGroup);
@@ -53,6 +51,7 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             else {
                 parent = (BooleanViewHolder)convertView.Tag;
             }
+            UpdateMandatoryFlag(convertView);
 
             parent.RadioGroup.CheckedChange -= onCheckedChange;
             parent.RadioGroup.CheckedChange += onCheckedChange;

@@ -80,8 +80,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             if (convertView == null || convertView.Tag.GetType() != typeof(DateViewHolder)) {
                 convertView = LayoutInflater.From(context).Inflate(Resource.Layout.DataInputDate, null);
 
-                UpdateMandatoryFlag(convertView);
-
                 parent = new DateViewHolder();
                 parent.TextTitle = convertView.FindViewById<TextView>(Resource.Id.dataInputDateTitle);
                 parent.DateButton = convertView.FindViewById<Button>(Resource.Id.dataInputDateButton);
@@ -90,6 +88,7 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             else {
                 parent = (DateViewHolder) convertView.Tag;
             }
+            UpdateMandatoryFlag(convertView);
 
             dateButton = parent.DateButton;
             dateButton.Click -= pickDate;

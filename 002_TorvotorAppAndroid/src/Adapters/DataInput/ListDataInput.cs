@@ -37,8 +37,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             if (convertView == null || convertView.Tag.GetType() != typeof(ListViewHolder)) {
                 convertView = LayoutInflater.From(context).Inflate(Resource.Layout.DataInputList, null);
 
-                UpdateMandatoryFlag(convertView);
-
                 holder = new ListViewHolder();
                 holder.TextTitle = convertView.FindViewById<TextView>(Resource.Id.dataInputListTitle);
                 holder.TextValues = convertView.FindViewById<TextView>(Resource.Id.dataInputListValues);
@@ -48,6 +46,7 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             else {
                 holder = (ListViewHolder) convertView.Tag;
             }
+            UpdateMandatoryFlag(convertView);
 
             var addButton = convertView.FindViewById<Button>(Resource.Id.dataInputListAddButton);
             addButton.Click -= addValue;

@@ -40,8 +40,6 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             if (convertView == null || convertView.Tag.GetType() != typeof(TextViewHolder)) {
                 convertView = LayoutInflater.From(context).Inflate(Resource.Layout.DataInputText, null);
 
-                UpdateMandatoryFlag(convertView);
-
                 parent = new TextViewHolder();
                 parent.TextTitle = convertView.FindViewById<TextView>(Resource.Id.dataInputTextTitle);
                 parent.TextInput = convertView.FindViewById<EditText>(Resource.Id.dataInputTextValue);
@@ -50,6 +48,7 @@ namespace Torvotor.App.Android.Adapters.DataInput {
             else {
                 parent = (TextViewHolder) convertView.Tag;
             }
+            UpdateMandatoryFlag(convertView);
 
             parent.TextInput.TextChanged -= onTextChange;
             parent.TextInput.TextChanged += onTextChange;

@@ -8,8 +8,8 @@ using Android.App;
 namespace Torvotor.App.Android.Services.Persistence
 {
     /// <summary>
-    /// Stores each object as a JSON file named by id in the app data folder; every error is logged
-    /// and swallowed, never thrown.
+    /// Stores each object as a JSON file named by id and type in the app data folder; every error is
+    /// logged and swallowed, never thrown.
     /// </summary>
     public class FilePersistenceService : IPersistenceService
     {
@@ -32,9 +32,9 @@ namespace Torvotor.App.Android.Services.Persistence
             {
                 // get location and set filename
                 string location = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                // The id is used as a file name, so it must be a valid file name; a path in it
-                // would leave the data folder.
-                string fileName = Path.Combine(location, id);
+                // The id and the type name make the file name, so the id must be valid in a file
+                // name; a path in it would leave the data folder.
+                string fileName = Path.Combine(location, id + "." + typeof(T));
 
                 // serialize settings
                 JsonSerializerSettings serializeSettings = new JsonSerializerSettings
@@ -70,7 +70,7 @@ namespace Torvotor.App.Android.Services.Persistence
                 string location = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
                 // Load must use the same settings as Save; TypeNameHandling.Objects writes type
                 // names that deserialization relies on to rebuild derived types.
-                string fileName = Path.Combine(location, id);
+                string fileName = Path.Combine(location, id + "." + typeof(T));
 
                 // verify if file exists
                 if (File.Exists(fileName))
@@ -110,7 +110,7 @@ namespace Torvotor.App.Android.Services.Persistence
             {
                 // get location and set filename
                 string location = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                string fileName = Path.Combine(location, id);
+                string fileName = Path.Combine(location, id + "." + typeof(T));
                 // File.Delete does not throw when the file is absent, so deleting a missing id is
                 // silent.
                 File.Delete(fileName);

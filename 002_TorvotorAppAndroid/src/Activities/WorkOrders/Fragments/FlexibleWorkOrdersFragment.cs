@@ -63,6 +63,9 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
             showLoadingProgress(true);
             await advancedSearch(Filter, true, CurrentLocation);
             showLoadingProgress(false);
+            // Paused during the load: OnPause has run already and would not unsubscribe.
+            if (!IsResumed)
+                return;
 
             // Subscribed only after the first load finishes, and unsubscribed in OnPause, so
             // change events never trigger a reload while the fragment is not resumed.
@@ -106,10 +109,9 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 
                 if (filter.IsDurationSet )
                 {
-                    // MinTime.Value throws if a matching type has no MinTime. The duration filter
-                    // runs after the type filter, so it only sees orders that passed the type
-                    // filter.
-                    flexibleWorkOrders = flexibleWorkOrders.Where(wo => filter.CheckDuration(wo.WorkOrderType.MinTime.Value)).ToList();
+                    // A type with no MinTime has no duration to match. The duration filter runs
+                    // after the type filter, so it only sees orders that passed the type filter.
+                    flexibleWorkOrders = flexibleWorkOrders.Where(wo => wo.WorkOrderType.MinTime.HasValue && filter.CheckDuration(wo.WorkOrderType.MinTime.Value)).ToList();
                 }
             }
             else
@@ -179,9 +181,14 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
             try
             {
                 // The task is not awaited. The catch below only sees exceptions thrown before the
-                // task is returned. Failures inside the search or the continuation never reach it.
+                // task is returned; a failure inside the search is logged by the continuation.
                 advancedSearch(Filter, true).ContinueWith((t) =>
                 {
+                    if (t.IsFaulted)
+                    {
+                        ApplicationLogging.LogError("FlexibeWorkOrdersFragment :: OnWorkOrderChanged", t.Exception);
+                        return;
+                    }
                     // The continuation may run off the UI thread. Here it only reads the adapter's
                     // list, and the intersection result is only logged.
                     List<WorkOrder> workOrders = workOrderAdapter.WorkOrders;

@@ -49,7 +49,9 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
             if (nfcAdapter == null)
             {
                 nfcEnabled = false;
-                nfcMessage.Text = GetString(Resource.String.nfc_unsupported_reader);
+                // A tag restored from earlier stays on the label, which ToTaskData saves.
+                if (!nfcCaptured)
+                    nfcMessage.Text = GetString(Resource.String.nfc_unsupported_reader);
             }
             else
             {

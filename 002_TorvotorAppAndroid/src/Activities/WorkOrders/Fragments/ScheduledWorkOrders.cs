@@ -102,6 +102,9 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 			workOrderListView.SetAdapter(workOrderGroupAdapter);
 
 			await loadWorkOrders();
+			// Paused during the load: OnPause has run already and would not undo what follows.
+			if (!IsResumed)
+				return;
 
 		    // Subscribed only after the first load finishes. OnPause removes it, keeping one
 		    // subscription per resume.
@@ -388,13 +391,16 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 
 
 
-                            (Activity as Activity).RunOnUiThread(() => workOrderGroupAdapter.NotifyDataSetChanged());
+                            // A fragment detached during the lookups has no activity left to refresh.
+                            (Activity as Activity)?.RunOnUiThread(() => workOrderGroupAdapter.NotifyDataSetChanged());
 
                             foreach (var wo in workOrderGroupAdapter.WorkOrders)
                             {
-                                var displace = wo.PlannedTime.Value - DateTime.Now;
+                                // Null for an order with no planned time, which the test below then
+                                // leaves alone.
+                                var displace = wo.PlannedTime - DateTime.Now;
 
-                                if (order.PlannedTime > DateTime.Now && displace < displacement)
+                                if (wo.PlannedTime > DateTime.Now && displace < displacement)
                                 {
                                     order.PlannedTime = wo.PlannedTime.Value.AddSeconds(1);
                                 }

@@ -120,7 +120,7 @@ namespace Torvotor.Core.DataAccess.Dao.Impl
 
         public void DeleteDynamics(string table, IDbTransaction transaction)
         {
-            string sql = String.Format("DELETE FROM DYNAMIC_PROPERTY WHERE EUID_HASH = (SELECT DISTINCT EUID_HASH FROM {0} )", table);
+            string sql = String.Format("DELETE FROM DYNAMIC_PROPERTY WHERE EUID_HASH IN (SELECT DISTINCT EUID_HASH FROM {0} )", table);
             SQLCommandHelper.ExecuteNoQuerySQL(sql, transaction);
         }
 
