@@ -4,7 +4,6 @@ using Javax.Microedition.Khronos.Egl;
 using Javax.Microedition.Khronos.Opengles;
 using Android.Opengl;
 using Android.Content;
-using Javax.Microedition.Khronos.Opengles;
 using Java.Nio;
 
 namespace VALMEBEX.Video
