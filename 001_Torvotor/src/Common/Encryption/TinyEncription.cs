@@ -23,14 +23,14 @@ namespace Torvotor.Common.Encryption
         }
 
         // convert uInt to an ASCII string
-        private string ConvertUIntToString(uint inputString)
+        private string ConvertUIntToString(uint input)
         {
             StringBuilder final = new StringBuilder();
     
-            final.Append((char)(inputString & 0xFF));
-            final.Append((char)((inputString >> 8) & 0xFF));
-            final.Append((char)((inputString >> 16) & 0xFF));
-            final.Append((char)((inputString >> 24) & 0xFF));
+            final.Append((char)(input & 0xFF));
+            final.Append((char)((input >> 8) & 0xFF));
+            final.Append((char)((input >> 16) & 0xFF));
+            final.Append((char)((input >> 24) & 0xFF));
 
             return final.ToString();
         }
@@ -61,7 +61,7 @@ namespace Torvotor.Common.Encryption
         {
             uint y = dataMessage[0],
                  z = dataMessage[1],
-                 decSum = 0,
+                 sum = 0,
                  delta=0x9e3779b9,
                  n=32,
                  a = key[0],
@@ -71,9 +71,9 @@ namespace Torvotor.Common.Encryption
 
             while (n-- > 0) 
             {
-                decSum += delta;
-                y += ((z << 4) + a) ^ (z + decSum) ^ ((z >> 5) + b);
-                z += ((y << 4) + c) ^ (y + decSum) ^ ((y >> 5) + d);
+                sum += delta;
+                y += ((z << 4) + a) ^ (z + sum) ^ ((z >> 5) + b);
+                z += ((y << 4) + c) ^ (y + sum) ^ ((y >> 5) + d);
             }
 
             dataMessage[0]=y;
@@ -94,7 +94,7 @@ namespace Torvotor.Common.Encryption
                 d=key[3];
             // Shifting by 5 multiplies by 32, so sum starts at the value left after 32 encryption
             // rounds and the rounds then run in reverse.
-            sum = (uint)(delta << 5);
+            sum = delta << 5;
 
             while(n-- > 0)
             {
