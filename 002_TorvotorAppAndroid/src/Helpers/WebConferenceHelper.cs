@@ -37,8 +37,8 @@ namespace Torvotor.App.Android.Helpers
                 Intent intent = new Intent(context.ApplicationContext, typeof(WorkersActivity));
                 // The same request code goes in the extra and in StartActivityForResult, so the
                 // picked worker comes back to this activity's result handler under 19747.
-                intent.PutExtra("RequestCodeWorkerActivity", 19747);
-                context.StartActivityForResult(intent, 19747);
+                intent.PutExtra("RequestCodeWorkerActivity", Constants.WorkerActivityId);
+                context.StartActivityForResult(intent, Constants.WorkerActivityId);
             };
         }
 

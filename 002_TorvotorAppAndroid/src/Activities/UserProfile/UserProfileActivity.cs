@@ -223,7 +223,7 @@ namespace Torvotor.App.Android.Activities.UserProfile
 
             // Any code other than CropImageRequestCode goes to the camera or gallery branch, so
             // 101 and 0 are told apart only by imageFile.
-            this.StartActivityForResult(camIntent, 101);
+            this.StartActivityForResult(camIntent, Constants.CameraRequestCode);
         }
 
         private void doSelectFromCollection(object sender, EventArgs e)

@@ -186,7 +186,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
                 intent.PutExtra(MediaStore.ExtraOutput, Uri.FromFile(filePath));
                 // Started on the activity, not the fragment, so the result reaches the activity,
                 // which is expected to call ReceivingPictureACK.
-                this.Activity.StartActivityForResult(intent, 101);
+                this.Activity.StartActivityForResult(intent, Constants.CameraRequestCode);
 
                 ApplicationLogging.LogInfo("PictureFragment :: Camera call");
             }

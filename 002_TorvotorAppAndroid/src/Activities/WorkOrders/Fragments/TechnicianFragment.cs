@@ -40,10 +40,10 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
             addTechnicianButton.Click += delegate
             {
                 var intent = new Intent(Activity.ApplicationContext, typeof(Activities.WorkOrders.WorkersActivity));
-                intent.PutExtra("RequestCodeWorkerActivity", 19748);
+                intent.PutExtra("RequestCodeWorkerActivity", Constants.SelectWorkerActivityId);
                 // Started on the Activity, not the fragment, so the result with code 19748 reaches
                 // the host activity, which must pass the chosen id to AddTechnician.
-                Activity.StartActivityForResult(intent, 19748);      
+                Activity.StartActivityForResult(intent, Constants.SelectWorkerActivityId);      
 			};
             continueButton = view.FindViewById<Button>(Resource.Id.continueButton);
             // Read only when the view is created.
