@@ -35,7 +35,7 @@ namespace Torvotor.App.Android.Adapters
 			bool isNewView = convertView == null;
 			if (convertView == null) {
 				LayoutInflater inflater = LayoutInflater.From(context);
-				convertView = (View) inflater.Inflate(Resource.Layout.ConsumedAssetInstallationForm, null);
+				convertView = inflater.Inflate(Resource.Layout.ConsumedAssetInstallationForm, null);
 			}
 				
 			TextView typeTextView = convertView.FindViewById<TextView>(Resource.Id.textViewLabel);

@@ -187,7 +187,7 @@ namespace Torvotor.App.Android.Activities.Settings
             }
 
             // The result is ignored by the caller.
-            return (int)result == (int)SendLogFileResponseCode.CompletedSuccessfully;
+            return result == SendLogFileResponseCode.CompletedSuccessfully;
         }
 
         public bool OnPreferenceChange(Preference preference, Java.Lang.Object newValue)

@@ -131,7 +131,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 		async void reloadSitesListView(List<Site> sites)
 		{
 			// Recargar los pines en el mapa
-			((Activity)Activity).RunOnUiThread(() => siteAdapter.SetSites(sites));
+			Activity.RunOnUiThread(() => siteAdapter.SetSites(sites));
 			latLngs = await MapHelper.ShowMarkers(Activity, map, sites);
 			
 			initializeMyLocation();

@@ -43,9 +43,8 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 			ViewGroup container, Bundle savedInstanceState)
 		{
             locationReceiver = new GPSLocationReceiver(Activity);
-            // Delegate.Combine appends this handler and keeps any handler the receiver already
-            // has.
-            locationReceiver.OnLocationChanged = (OnLocationChanged)Delegate.Combine(locationReceiver.OnLocationChanged, new OnLocationChanged(onLocationChanged));
+            // += appends this handler and keeps any handler the receiver already has.
+            locationReceiver.OnLocationChanged += onLocationChanged;
 
 			view = (ViewGroup)inflater.Inflate(Resource.Layout.fragment_scheduled_work_orders, container, false);
 
@@ -291,7 +290,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 
         private async void OnWorkOrderChanged(List<string> workOrdersBizId)
         {
-            ApplicationLogging.LogDebug("ScheduledWorkOrders :: OnWorkOrderChanged", new object[0]);
+            ApplicationLogging.LogDebug("ScheduledWorkOrders :: OnWorkOrderChanged");
             try
             {
                 var scheduledWorkOrders = await loadWorkOrders();
@@ -301,7 +300,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
                 var intersect = scheduledWorkOrders.Select(x => x.BizId).Intersect(workOrdersBizId);
                 if (intersect.Any())
                 {
-                    ApplicationLogging.LogDebug("ScheduledWorkOrders :: There are new work orders", new object[0]);
+                    ApplicationLogging.LogDebug("ScheduledWorkOrders :: There are new work orders");
                     await calculateDisplacementTimeForOrders();
                 }
             }
@@ -392,7 +391,7 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
 
 
                             // A fragment detached during the lookups has no activity left to refresh.
-                            (Activity as Activity)?.RunOnUiThread(() => workOrderGroupAdapter.NotifyDataSetChanged());
+                            Activity?.RunOnUiThread(() => workOrderGroupAdapter.NotifyDataSetChanged());
 
                             foreach (var wo in workOrderGroupAdapter.WorkOrders)
                             {

@@ -111,7 +111,6 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
         {
             get 
             { 
-                var optionalRule = Optional;
                 return true;
             }
         }
