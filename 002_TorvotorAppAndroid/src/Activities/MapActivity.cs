@@ -128,7 +128,7 @@ namespace Torvotor.App.Android.Activities
             this.ActionBar.SetDisplayHomeAsUpEnabled(true);
             this.ActionBar.SetIcon(Resource.Drawable.nav_bar_company_site);
             this.ActionBar.SetDisplayUseLogoEnabled(true);
-            // Turns the up arrow back off right after line 114 turned it on; this call wins, so
+            // Turns the up arrow back off right after the call above turned it on; this call wins, so
             // Home shows only the site icon.
             this.ActionBar.SetDisplayHomeAsUpEnabled(false);
             this.ActionBar.SetDisplayShowHomeEnabled(true);

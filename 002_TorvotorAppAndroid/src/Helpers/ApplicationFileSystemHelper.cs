@@ -36,14 +36,14 @@ namespace Torvotor.App.Android.Helpers
             {
                 if (baseAppFolder == null)
                 {
-                    var externalStorageDirectory = IsExternalStorageMounted ? new File(global::Android.OS.Environment.ExternalStorageDirectory, "TorvotorCloud") : Application.Context.FilesDir;
+                    var appFolder = IsExternalStorageMounted ? new File(global::Android.OS.Environment.ExternalStorageDirectory, "TorvotorCloud") : Application.Context.FilesDir;
                     
-                    if (!externalStorageDirectory.Exists())
+                    if (!appFolder.Exists())
                     {
-                        externalStorageDirectory.Mkdir();
+                        appFolder.Mkdir();
                     }
 
-                    baseAppFolder = externalStorageDirectory;
+                    baseAppFolder = appFolder;
                 }
                 return baseAppFolder;
             }

@@ -55,20 +55,20 @@ namespace Torvotor.App.Android.Helpers
             if (!string.IsNullOrEmpty(site.GeoX) && !string.IsNullOrEmpty(site.GeoY))
             {
                 ApplicationLogging.LogInfo("MapHelper :: Using target site coordinates...");
-                double lon, lat;
-                if (double.TryParse(site.GeoX.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out lon) && double.TryParse(site.GeoY.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out lat))
-                    latLng = new LatLng(lon, lat);
+                double lat, lon;
+                if (double.TryParse(site.GeoX.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out lat) && double.TryParse(site.GeoY.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out lon))
+                    latLng = new LatLng(lat, lon);
             }
             //otherwise lookup by address
             else
             {
                 ApplicationLogging.LogInfo("MapHelper :: Getting address coordinates grom Geocoder service...");
-                var sbAddress = StringHelper.GetCompleteAddress(site);
+                var siteAddress = StringHelper.GetCompleteAddress(site);
                 var geoCoder = new Geocoder(context);
                 
                 try
                 {
-                    var addresses = await geoCoder.GetFromLocationNameAsync(sbAddress, 1);
+                    var addresses = await geoCoder.GetFromLocationNameAsync(siteAddress, 1);
                     foreach (Address address in addresses)
                     {
                         latLng = new LatLng(address.Latitude, address.Longitude);

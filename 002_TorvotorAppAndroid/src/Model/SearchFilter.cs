@@ -52,9 +52,9 @@ namespace Torvotor.App.Android.Model
         /// Returns false when no range is set, so callers must check IsDurationSet before using the
         /// result to exclude items.
         /// </summary>
-        public bool CheckDuration(int distance)
+        public bool CheckDuration(int duration)
         {
-            return IsDurationSet && distance >= DurationFrom && distance <= DurationTo;
+            return IsDurationSet && duration >= DurationFrom && duration <= DurationTo;
         }
 
         public bool CheckWorkOrderType(WorkOrderType type)

@@ -299,7 +299,7 @@ namespace Torvotor.App.Android.Activities.UserProfile
 
         private string getPathToImage(Uri uri)
         {
-            string doc = null;
+            string path = null;
             var projection = new[] { MediaStore.Images.ImageColumns.Data };
 
             // The cursor is not managed by the activity, so closing it here is the only close.
@@ -310,11 +310,11 @@ namespace Torvotor.App.Android.Activities.UserProfile
                     var columnIndex = cursor.GetColumnIndexOrThrow(MediaStore.Images.ImageColumns.Data);
                     // An empty cursor gives no path.
                     if (cursor.MoveToFirst())
-                        doc = cursor.GetString(columnIndex);
+                        path = cursor.GetString(columnIndex);
                 }
             }
 
-            return doc;
+            return path;
         }
 
         private void updateUserPicture(Bitmap bmp, global::Android.Media.ExifInterface originalExif)

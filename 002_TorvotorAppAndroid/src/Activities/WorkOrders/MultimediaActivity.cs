@@ -246,11 +246,11 @@ namespace Torvotor.App.Android.Activities.WorkOrders
         /// present already has the same path. Files in the folder are not filtered by extension.
         /// </summary>
         protected void mixLocalMultimedia<T> (T parentEntity, MultimediaType mediaType, ref List<MultimediaItemEntity> multimedia) {
-            Java.IO.File documentsFolder = getEntitySubFolder<T>(parentEntity, mediaType);
+            Java.IO.File mediaFolder = getEntitySubFolder<T>(parentEntity, mediaType);
 
             // ListFiles returns null when the folder does not exist or cannot be read, and the
             // foreach would then throw.
-            foreach(Java.IO.File file in documentsFolder.ListFiles ()){
+            foreach(Java.IO.File file in mediaFolder.ListFiles ()){
                 if (multimedia.FirstOrDefault (m => m.IsFileExists && m.File.Path == file.Path) == null) {
                     multimedia.Add (new MultimediaItemEntity (null, parentEntity) { File = file, EntityType = mediaType });
                 }
@@ -297,27 +297,27 @@ namespace Torvotor.App.Android.Activities.WorkOrders
             // Filled from the items that updateView has just merged, as the counts are.
             documents = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Document).ToList();
 
-            var documentListView = new MultimediaDocumentsAdapter(this, documents);
-            multimediaListView.Adapter = documentListView;
-            documentListView.NotifyDataSetChanged();
+            var documentsAdapter = new MultimediaDocumentsAdapter(this, documents);
+            multimediaListView.Adapter = documentsAdapter;
+            documentsAdapter.NotifyDataSetChanged();
         }
 
         private void updateListOfImages()
         {
             images = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Image).ToList();
 
-            var imagesListView = new MultimediaImagesAdapter(this, images);
-            multimediaListView.Adapter = imagesListView;
-            imagesListView.NotifyDataSetChanged();
+            var imagesAdapter = new MultimediaImagesAdapter(this, images);
+            multimediaListView.Adapter = imagesAdapter;
+            imagesAdapter.NotifyDataSetChanged();
         }
 
         private void updateListOfVideos()
         {
             videos = workOrderMultimedia.Where(m => m.EntityType == MultimediaType.Video).ToList();
             
-            var videosListView = new MultimediaVideosAdapter(this, videos);
-            multimediaListView.Adapter = videosListView;
-            videosListView.NotifyDataSetChanged();
+            var videosAdapter = new MultimediaVideosAdapter(this, videos);
+            multimediaListView.Adapter = videosAdapter;
+            videosAdapter.NotifyDataSetChanged();
         }
 
         /// <summary>

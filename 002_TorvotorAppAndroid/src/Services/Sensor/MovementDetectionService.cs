@@ -88,9 +88,9 @@ namespace Torvotor.App.Android.Services.Sensor
                     return;
                 }
                 
-                long lastTime = e.Timestamp - lastMovementTime;
+                long timeSinceMovement = e.Timestamp - lastMovementTime;
                 // 10000000000 nanoseconds is 10 seconds.
-                if (lastTime > 10000000000L) // 10 Seconds
+                if (timeSinceMovement > 10000000000L) // 10 Seconds
                 {
                     // device not moving for sometime
                     lastMovementTime = e.Timestamp;

@@ -149,12 +149,12 @@ namespace Torvotor.App.Android.Activities.WorkOrders.Fragments
             // disableTakePhotoButton.
             for (var i = 1; i <= 5; i++)
             {
-                String dataToAdd = String.Format("{0}{1}{2}", ToTaskDataId, i, PATH_KEY);
-                if (DataToLoad.ContainsKey(dataToAdd))
+                String pathKey = String.Format("{0}{1}{2}", ToTaskDataId, i, PATH_KEY);
+                if (DataToLoad.ContainsKey(pathKey))
                 {
                     if (picturesDone == null) picturesDone = new List<File>();
 
-                    String path = (String)DataToLoad[dataToAdd];
+                    String path = (String)DataToLoad[pathKey];
                     File file = new File(path);
                     // A saved path whose file is gone is skipped, so the remaining photos are
                     // renumbered on the next ToTaskData.
